@@ -91,7 +91,7 @@ public class DashboardButtons : MonoBehaviour
                     Prefs.Camera = (int)cameras.mode;
                     // Mode 0 is shown as TruckBack's number, the same way SetButtons shows a
                     // stored 0 as 3.
-                    GameObject.Find("UI/DashBoard/Change Camera Button/Text").GetComponent<Text>().text = (int)(cameras.mode != 0 ? cameras.mode : VehicleCameraController.Mode.TruckBack) + "/" + cameras.m_cameraModes.Length;
+                    GameObject.Find("UI/DashBoard/Change Camera Button/Text").GetComponent<Text>().text = (int)(cameras.mode != 0 ? cameras.mode : VehicleCameraController.CameraMode.TruckBack) + "/" + cameras.m_cameraModes.Length;
                 }
                 break;
 

@@ -1,0 +1,93 @@
+// Stand-in for the Unity engine's UI, events and scene manager. Widgets keep their state (text, fill, value);
+// a button's onClick holds listeners that Invoke calls in order.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    [Serializable]
+    public class UnityEvent
+    {
+        List<UnityAction> listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void RemoveAllListeners() => listeners.Clear();
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in listeners.ToList()) call();
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour { }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : EventSystems.UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class Text : Graphic
+    {
+        public string text { get; set; } = string.Empty;
+        public int fontSize { get; set; } = 14;
+    }
+
+    public class Image : Graphic
+    {
+        float fill = 1;
+
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+        public Sprite sprite { get; set; }
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Selectable : EventSystems.UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        public bool isOn { get; set; }
+    }
+
+    public class Slider : Selectable
+    {
+        float current;
+
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1;
+        public float value { get => current; set => current = Mathf.Clamp(value, minValue, maxValue); }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public static class SceneManager
+    {
+        /// <summary>Replaces the current scene at the end of the frame.</summary>
+        public static void LoadScene(string sceneName) => Host.LoadAtEndOfFrame(sceneName);
+    }
+}
