@@ -13,7 +13,7 @@ public class CompanyStats : MonoBehaviour
 		// The array lengths are the totals shown, e.g. 3 owned trucks gives "3/7".
 		string[] AllTrucks = new string[7] { "Renault", "Daf", "Iveco", "Volvo", "Ford", "Mercedes", "Scania" };
 		string[] AllTrailers = new string[12] { "CurtainSide", "Container", "FoodTank", "CementTank",
-												"Refrigerated ", "Woods", "FlatBed", "CarTransporter",
+												"Refrigerated", "Woods", "FlatBed", "CarTransporter",
 												"OpenTop", "Gooseneck", "Tipper", "Overweight"
 											  };
 

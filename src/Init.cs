@@ -646,6 +646,9 @@ public class Init : MonoBehaviour
                 }
             }
 
+            foreach (Transform s in nav.transform)
+                SetNavArrows(s, !((s.GetComponent<NavigationPath>() && !s.GetComponent<NavigationPath>().IsArrowsStraight) || s.name.ToLower().Contains("enter")));
+
             // Places the parking marker at the destination's ParkPoint, parented under that
             // delivery area.
             Transform p = GameObject.Find("Areas/DeliverAreas/" + Prefs.Job.To).transform;

@@ -369,6 +369,7 @@ public class WelcomeInit : MonoBehaviour {
             }
             //destroy objs
             string userId = Social.localUser.id;
+            Social.LoadScores("LEADERBOARD_ID_DISTANCE_DRIVEN", scores => SetLeaderList(scores.Select(s => s.userID).ToList(), scores, userId));
 
         }
     }
