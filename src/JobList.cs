@@ -239,6 +239,7 @@ public class JobList : MonoBehaviour
 		}
 		else
 		{
+			this.city = string.Empty;
 			base.transform.Find("Jobs").transform.Find("GoToCity").gameObject.SetActive(true);
 		}
 	}
