@@ -339,7 +339,7 @@ public class DashboardButtons : MonoBehaviour
                         // The throttle starts at the current speed divided by maxspeed. For
                         // example, 72 / 120 gives 0.6.
                         GameObject.Find("UI/Controls").GetComponent<RCC_MobileButtons>().ccInput = carController.speed / carController.maxspeed;
-                        StartCoroutine(CheckCC());
+                        StartCoroutine("CheckCC");
                     }
 
                     else
@@ -432,10 +432,10 @@ public class DashboardButtons : MonoBehaviour
                 // time.
                 GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().onClick.RemoveAllListeners();
 
-                // Refill cost grows with the missing fraction of the tank. At Prefs.Fuel 0.25 the
+                // Refill cost grows with the missing fraction of the tank. At a gauge of 0.25 the
                 // cost is 0.75 * 1080 = 810, and the Pay button shows 810 + 500 = 1310. The cast
                 // truncates, so a nearly full tank costs only the 500 service fee.
-                int cost = (int)((1 - Prefs.Fuel) * 1080d);
+                int cost = (int)((1 - GameObject.Find("UI/DashBoard/Fuel/Radial").GetComponent<Image>().fillAmount) * 1080d);
                 GameObject.Find("UI/RepairGas/Bg/Watch/Text").GetComponent<Text>().text = "观看视频";
                 GameObject.Find("UI/RepairGas/Bg/Watch/").GetComponent<Button>().interactable = true;
 
@@ -531,7 +531,7 @@ public class DashboardButtons : MonoBehaviour
             carController.isCCOn = false;
             GameObject.Find("UI/Controls/CC/CC").GetComponent<Image>().color = new Color32(255, 0, 00, 200);
             StartCoroutine(_CancelCC());
-            StopCoroutine(CheckCC());
+            StopCoroutine("CheckCC");
         }
     }
 
@@ -555,7 +555,7 @@ public class DashboardButtons : MonoBehaviour
             GameObject.Find("UI/Controls").GetComponent<RCC_MobileButtons>().ccInput = carController.speed / carController.maxspeed;
 
         yield return longWait;
-        StartCoroutine(CheckCC());
+        StartCoroutine("CheckCC");
     }
 
     public void SignalClick(string direction)
