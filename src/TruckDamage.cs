@@ -31,7 +31,7 @@ public class TruckDamage : MonoBehaviour
         if (GameObject.Find("UI") && GameObject.Find("UI/DashBoard/TruckDamage/Radial"))
             damage = GameObject.Find("UI/DashBoard/TruckDamage/Radial").GetComponent<Image>();
 
-		if (PlayerPrefs.GetInt ("ahgjh33d4xgjgr4f", 0) == 1 && PlayerPrefs.GetInt ("ahgjh33d4xgjgr4f211", 0) == 1 && PlayerPrefs.GetInt ("ahgjh33d4xgjgr4f21134xs", 0) == 1) 
+		if (isTrailer || PlayerPrefs.GetInt ("ahgjh33d4xgjgr4f", 0) == 1 && PlayerPrefs.GetInt ("ahgjh33d4xgjgr4f211", 0) == 1 && PlayerPrefs.GetInt ("ahgjh33d4xgjgr4f21134xs", 0) == 1) 
 		{
 			checkAcc = false;
 		} 
@@ -82,8 +82,8 @@ public class TruckDamage : MonoBehaviour
                         ShowEngineMessage();//发动机需要修理文言
                     }
 
-                    // checkAcc is false only when all three achievement flags were set at Start,
-                    // so the count stops once all are earned.
+                    // checkAcc is false on a trailer and when all three achievement flags were
+                    // set at Start, so the count stops once all are earned.
                     if (checkAcc)
                     {
 						accTimes += 1; 
