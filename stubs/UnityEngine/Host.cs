@@ -502,33 +502,31 @@ namespace UnityEngine
                 for (int k = i + 1; k < colliders.Count; k++)
                 {
                     Collider a = colliders[i], b = colliders[k];
-                    Bounds ba = bounds[i], bb = bounds[k];
-                    if (a.id > b.id) { (a, b) = (b, a); }
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if ((ra is null && rb is null) || (!(ra is null) && ReferenceEquals(ra, rb))) continue;
-                    bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && (Joined(ra, rb) || ((ra is null || ra.isKinematic) && (rb is null || rb.isKinematic)))) continue;
-                    if (!ba.Intersects(bb)) continue;
-                    now.Add((a, b));
-                    if (contacts.Contains((a, b))) continue;
-                    if (trigger)
-                    {
-                        Notify(a, "OnTriggerEnter", b);
-                        Notify(b, "OnTriggerEnter", a);
-                    }
-                    else
-                    {
-                        Vector3 va = ra is null ? Vector3.zero : ra.velocity, vb = rb is null ? Vector3.zero : rb.velocity;
-                        Notify(a, "OnCollisionEnter", new Collision(b, vb - va));
-                        Notify(b, "OnCollisionEnter", new Collision(a, va - vb));
-                    }
+                    if (!a.isTrigger && !b.isTrigger && (Joined(ra, rb) || ((ra is null || ra.isKinematic) && (rb is null || rb.isKinematic)))) continue;
+                    if (bounds[i].Intersects(bounds[k])) now.Add(a.id < b.id ? (a, b) : (b, a));
                 }
+            // Pairs that parted are told first, then the new ones.
             foreach (var (a, b) in contacts)
                 if (!now.Contains((a, b)) && (a.isTrigger || b.isTrigger) && a.gameObject.activeInHierarchy && b.gameObject.activeInHierarchy && a.enabled && b.enabled)
                 {
                     Notify(a, "OnTriggerExit", b);
                     Notify(b, "OnTriggerExit", a);
                 }
+            foreach (var (a, b) in now.Where(p => !contacts.Contains(p)).ToList())
+            {
+                if (a.isTrigger || b.isTrigger)
+                {
+                    Notify(a, "OnTriggerEnter", b);
+                    Notify(b, "OnTriggerEnter", a);
+                    continue;
+                }
+                Vector3 va = a.attachedRigidbody is null ? Vector3.zero : a.attachedRigidbody.velocity;
+                Vector3 vb = b.attachedRigidbody is null ? Vector3.zero : b.attachedRigidbody.velocity;
+                Notify(a, "OnCollisionEnter", new Collision(b, vb - va));
+                Notify(b, "OnCollisionEnter", new Collision(a, va - vb));
+            }
             contacts = now;
         }
 
