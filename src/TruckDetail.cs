@@ -108,6 +108,7 @@ public class TruckDetail: MonoBehaviour {
             // Saved add-ons are shown through InstiateItem, which also sets the selected fields,
             // so applying without changes keeps them. No price is added because they are already
             // owned.
+            selectedMiddle = selectedBottom = selectedTop = 0;
             if(Prefs.TruckMiddleItem != 0) {
                 InstiateItem(Prefs.TruckMiddleItem, "Middle");
             }
