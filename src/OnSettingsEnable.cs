@@ -6,7 +6,7 @@ public class OnSettingsEnable : MonoBehaviour {
 	public bool showAd = true;
 
 	void OnEnable () {
-		if (showAd && ADManager.Instance != null)
+		if (showAd)
 			ADManager.Instance.ShowYS ();
 	}
 }
