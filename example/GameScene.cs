@@ -52,6 +52,7 @@ public static partial class Scenes
         Off(Add<Ligtning>(a, "Rain/Ligtning"));
         Off(Obj(a, "Rain"));
         var weather = Add<WeatherTs>(a, "Weather");
+        RenderSettings.fogEndDistance = 1000; // the scene's fog, which rain brings up to 600 closer
         Add<AudioSource>(a, "Weather");
         weather.RoadMaterials = new[] { Mat() };
         weather.rainMinuteMin = 2; weather.rainMinuteMax = 4;

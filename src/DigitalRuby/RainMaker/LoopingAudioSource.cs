@@ -32,7 +32,7 @@ namespace DigitalRuby.RainMaker
 
         public void Stop()
         {
-            // Update fades out and stops the source only when volume hits exactly zero.
+            // Update fades out and stops the source once the volume is near zero.
             TargetVolume = 0.0f;
         }
 
@@ -44,7 +44,7 @@ namespace DigitalRuby.RainMaker
                 // 0.0033.
                 float vol = Mathf.Lerp(AudioSource.volume, TargetVolume, Time.deltaTime);
                 AudioSource.volume = vol;
-                if (vol == 0.0f)
+                if (TargetVolume == 0.0f && vol < 0.001f)
                     AudioSource.Stop();
             }
         }
