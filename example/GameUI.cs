@@ -55,6 +55,7 @@ public static partial class Scenes
         // ---- driving controls ----
         Obj(ui, "Controls", typeof(RCC_MobileButtons));
         Add<SteeringWheel>(ui, "Controls/SteeeringWheel/Steering Wheel");
+        At(Obj(ui, "Controls/SteeeringWheel/Steering Wheel"), new Vector3(320, 260, 0)); // its place on the native screen
         D("Controls/Gear", "Gear");
         Img(ui, "Controls/Gear/img");
         Txt(ui, "Controls/Gear/Text", "D");
