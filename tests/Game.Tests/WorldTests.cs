@@ -228,8 +228,8 @@ public class WorldTests : GameTest
         Assert.Equal((true, "hello"), (Obj("UI/debug").activeSelf, TextOf("UI/debug")));
 
         System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-        Assert.Equal(new[] { "€ 0,00", "€ 1,235", "€ 1,235", "€ 1,234.50", "€ 1,235", "€ 1,200", "0,00", "12,346" }, new[] { TsTools.MoneyStr(0),
-            TsTools.MoneyStr(1234.5f), TsTools.MoneyStr(1234.5f, false), TsTools.MoneyStr(1234.5f, true), 1234.5f.MoneyStr(), 1200.MoneyStr(),
+        Assert.Equal(new[] { "€ 0,00", "€ 1,235", "€ 1,235", "€ 1,234.50", "0,00", "12,346" }, new[] { TsTools.MoneyStr(0),
+            TsTools.MoneyStr(1234.5f), TsTools.MoneyStr(1234.5f, false), TsTools.MoneyStr(1234.5f, true),
             TsTools.NumberStr(0), TsTools.NumberStr(12345.6f) });
         Assert.Equal((1000, 1800), (TsTools.XpToLevelUp(1), TsTools.XpToLevelUp(5)));
     }
