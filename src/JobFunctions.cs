@@ -254,13 +254,14 @@ public class JobFunctions : MonoBehaviour {
 					xpBefore = (int)Mathf.Lerp (xpBefore, xpToLevelUp, time * 4);
 				}
 				xpText.text = xpBefore + " / " + xpToLevelUp;
-				// Each completed ring raises the shown level by one and restarts the fill until
-				// lvlRaised is used up.
+				// Each completed ring raises the shown level by one and restarts the fill and the
+				// count until lvlRaised is used up.
 				if (ring.fillAmount >= 0.99f) {
 					lvlBefore++;
 					xpToLevelUp = TsTools.XpToLevelUp (lvlBefore);
 					transform.Find ("Panel/Top/Lvl").GetComponent<Text> ().text = "Lvl " + lvlBefore;
 					ring.fillAmount = 0;
+					xpBefore = 0;
 					lvlRaised--;
 				}
 			} else {

@@ -186,6 +186,7 @@ public class DeliveryTests : GameTest
             seen.Add(Panel("Top/Lvl") + " " + Panel("Top/XP"));
         Assert.Contains("Lvl 1 1000 / 1000", seen);
         Assert.Equal("Lvl 2 " + Prefs.Xp + " / 1200", seen.Last());
+        Assert.All(seen.Where(s => s.StartsWith("Lvl 2") && s.EndsWith("/ 1200")), s => Assert.InRange(int.Parse(s.Split(' ')[2]), 0, Prefs.Xp)); // counts up from 0
 
         Tap("UI/JobDone/Panel/Continue");
         Host.Frame();
