@@ -12,16 +12,14 @@ namespace FluffyUnderware.Curvy
     /// </summary>
     public class CurvySpline : MonoBehaviour
     {
-        public float Length
+        public float Length => PathLength(Points());
+
+        static float PathLength(List<Vector3> p)
         {
-            get
-            {
-                List<Vector3> p = Points();
-                float length = 0f;
-                for (int i = 1; i < p.Count; i++)
-                    length += Vector3.Distance(p[i - 1], p[i]);
-                return length;
-            }
+            float length = 0f;
+            for (int i = 1; i < p.Count; i++)
+                length += Vector3.Distance(p[i - 1], p[i]);
+            return length;
         }
 
         /// <summary>TF of the polyline point nearest to localPos (in this spline's local space).</summary>
@@ -67,7 +65,7 @@ namespace FluffyUnderware.Curvy
             tangent = Vector3.forward;
             if (p.Count == 0)
                 return transform.position;
-            float at = Mathf.Clamp01(tf) * Length;
+            float at = Mathf.Clamp01(tf) * PathLength(p);
             for (int i = 1; i < p.Count; i++)
             {
                 Vector3 seg = p[i] - p[i - 1];
