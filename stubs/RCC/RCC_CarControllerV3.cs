@@ -41,8 +41,6 @@ public class RCC_CarControllerV3 : MonoBehaviour
 
     void Update() { UpdateState(); }
 
-    void FixedUpdate() { UpdateState(); }
-
     void UpdateState()
     {
         Rigidbody rigid = GetComponent<Rigidbody>();
