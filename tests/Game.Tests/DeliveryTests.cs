@@ -13,9 +13,7 @@ public class DeliveryTests : GameTest
     const string Nav = "UI/Menu/Navigation/";
     static readonly float RoadHalf = Mathf.Sqrt(2000 * 2000 + 50 * 50);
 
-    static Init Init => Camera.main.GetComponent<Init>();
     static GameObject Trailer => GameObject.FindWithTag("Trailer");
-    static bool On(string path) => Obj(path).activeSelf;
 
     // Takes the job to Bremen from the board; the trailer waits at Berlin's depot (1010, 3515) facing north.
     static void TakeJob()

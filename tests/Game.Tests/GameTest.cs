@@ -42,6 +42,8 @@ public abstract class GameTest : IDisposable
     protected static T Get<T>(string path) => GameObject.Find(path).GetComponent<T>();
     protected static string TextOf(string path) => Get<Text>(path).text;
     protected static void Tap(string path) => Get<Button>(path).onClick.Invoke();
+    protected static bool On(string path) => Obj(path).activeSelf;
+    protected static Init Init => Camera.main.GetComponent<Init>();
     protected static RCC_CarControllerV3 Truck => UnityEngine.Object.FindObjectOfType<RCC_CarControllerV3>();
     protected static DashboardButtons Dashboard => Get<DashboardButtons>("UI/DashBoard");
 

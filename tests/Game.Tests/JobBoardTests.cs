@@ -10,10 +10,8 @@ public class JobBoardTests : GameTest
     const string Nav = "UI/Menu/Navigation/";
 
     static JobList Board => Get<JobList>("UI/Menu/Navigation");
-    static Init Init => Camera.main.GetComponent<Init>();
     static Transform[] Rows() => Obj(Nav + "Jobs/ScrollView/Viewport/Content").transform.Cast<Transform>().ToArray();
     static string Of(Transform t, string path) => t.Find(path).GetComponent<Text>().text;
-    static bool On(string path) => Obj(path).activeSelf;
     static bool Marker => Obj("Map").transform.Find("Cities/Berlin/BerlinRepair/Jobs").gameObject.activeSelf;
 
     // The truck starts at Berlin's depot, inside the city's trigger.

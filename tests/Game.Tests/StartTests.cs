@@ -20,7 +20,6 @@ public class StartTests : GameTest
         Assert.Equal("D2", TextOf("UI/DashBoard/RPM/Gear"));
     }
 
-    static Init Init => Camera.main.GetComponent<Init>();
     static Vector3 Berlin => Scenes.Pos(Custom.Cities.Berlin);
     static void Near(Vector3 a, Vector3 b, float tol = 0.01f) => Assert.True(Vector3.Distance(a, b) < tol, a + " != " + b);
     static void Near(Quaternion a, Quaternion b) => Assert.True(Quaternion.Angle(a, b) < 0.1f, a.eulerAngles + " != " + b.eulerAngles);
