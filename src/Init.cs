@@ -796,7 +796,9 @@ public class Init : MonoBehaviour
                         }
                         else
                         {
-                            direction = t.GetChild(t.childCount - 1).transform.position;
+                            // The far end is the last control point; the copied "Generator" comes after it.
+                            CurvySplineSegment[] points = t.GetComponentsInChildren<CurvySplineSegment>(true);
+                            direction = points[points.Length - 1].transform.position;
                         }
                         if (!isok)
                         {

@@ -239,13 +239,16 @@ public class RCC_DashboardInputs : MonoBehaviour {
         FuelGuage.fillAmount -= (float)totalConsumption;
         // Reset so each batch of consumption is subtracted only once.
         totalConsumption = 0;
-        // messageShown is never cleared, so the low-fuel warning appears at most once per
-        // component lifetime.
+        // Each flag holds for one episode: a refill above its threshold clears it.
+        if (FuelGuage.fillAmount >= 0.3)
+            messageShown = false;
+        if (FuelGuage.fillAmount >= 0.01)
+            isFuelRunOut = false;
         if (!messageShown && FuelGuage.fillAmount < 0.3)
         {
             ShowFuelMessage();
         }
-        // Below 1% fill the engine is stopped, once only, guarded by isFuelRunOut.
+        // Below 1% fill the engine is stopped, once per empty tank, guarded by isFuelRunOut.
         if (!isFuelRunOut && FuelGuage.fillAmount < 0.01)
         {
             FuelRunOut();

@@ -665,6 +665,7 @@ public class TSSimpleCar2 : MonoBehaviour {
 			steering = 0;
 		}
 
+		BrakeLight (currentBrake);
 		_throttle = throttle;
 
 		if (currentBrake != 0) {

@@ -56,6 +56,12 @@ public class TruckDamage : MonoBehaviour
             {
                 if (!isTrailer)
                 {
+                    // A repair above its threshold since the last crash clears each flag.
+                    if (damage.fillAmount > 0)
+                        isRescueShowing = false;
+                    if (damage.fillAmount >= 0.3)
+                        messageShown = false;
+
                     // Speed is scaled by 1/800, so a hit at relative speed 40 on a full gauge
                     // leaves 1.0 - 0.05 = 0.95. Anything at or below 0.05 snaps to 0 so that the
                     // wreck check below fires.
@@ -67,15 +73,14 @@ public class TruckDamage : MonoBehaviour
 
                     Prefs.TruckDamage = damage.fillAmount;
 
-                    // isRescueShowing is never reset here, so Wreck runs at most once per
-                    // instance.
+                    // isRescueShowing keeps Wreck to once per wreck.
                     if (damage.fillAmount == 0 && !isRescueShowing)
                     {
                         isRescueShowing = true;
                         Wreck();
                     }
 
-                    // Shown once, below 30%. ShowEngineMessage returns early if the wreck panel is
+                    // Shown once per drop below 30%. ShowEngineMessage returns early if the wreck panel is
                     // already active.
                     if (!messageShown && damage.fillAmount < 0.3)
                     {

@@ -39,7 +39,7 @@ public class DamageTests : GameTest
     }
 
     [Fact]
-    public void AHardHitWrecksTheTruckAndThePaidRepairRestoresIt()
+    public void AHardHitWrecksTheTruckThePaidRepairRestoresItAndItCanWreckAgain()
     {
         Prefs.TruckDamage = 0.1f;
         Drive();
@@ -58,10 +58,15 @@ public class DamageTests : GameTest
         Assert.Equal((1f, 1f), (Gauge, Prefs.TruckDamage));
         Assert.True(Truck.engineRunning);
         Assert.False(On(D + "TruckDamage/Wreck") || On("UI/RepairGas"));
+
+        Host.Run(3);
+        Get<Image>(D + "TruckDamage/Radial").fillAmount = 0.04f; // worn again: the next hit wrecks it again
+        Front(50);
+        Assert.True(On(D + "TruckDamage/Wreck") && !Truck.engineRunning);
     }
 
     [Fact]
-    public void HitsOffTheRoadLowerTheGaugeOncePer3sAndWarnUnder30()
+    public void HitsOffTheRoadLowerTheGaugeOncePer3sAndWarnOnEachDropUnder30()
     {
         Prefs.TruckDamage = 0.4f;
         Drive();
@@ -78,6 +83,10 @@ public class DamageTests : GameTest
         Assert.Equal("发动机需要修理！", TextOf(D + "TruckDamage/Message/Image/Text"));
         Host.Run(10);
         Assert.False(On(D + "TruckDamage/Message"));
+
+        Get<Image>(D + "TruckDamage/Radial").fillAmount = 0.32f; // repaired above 30 %: the next drop warns again
+        Front(40);
+        Assert.True(On(D + "TruckDamage/Message"));
     }
 
     [Fact]

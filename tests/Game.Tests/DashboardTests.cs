@@ -247,7 +247,7 @@ public class DashboardTests : GameTest
     }
 
     [Fact]
-    public void LowFuelWarnsThenRunsOutAndThePaidRefuelRestarts()
+    public void LowFuelWarnsThenRunsOutAndThePaidRefuelRestartsUntilTheNextEmptyTank()
     {
         Drive();
         var gauge = Get<Image>(D + "Fuel/Radial");
@@ -271,6 +271,14 @@ public class DashboardTests : GameTest
         Assert.Equal((1f, 1f), (gauge.fillAmount, Prefs.Fuel));
         Assert.True(Truck.engineRunning);
         Assert.False(On("UI/RepairGas") || On(D + "Fuel/FuelRunOut"));
+
+        Host.Run(6); // the gauge is read every 70 ticks (about 5.6 s here); the next empty tank warns and runs out again
+        gauge.fillAmount = 0.2f;
+        Host.Run(6);
+        Assert.True(On(D + "Fuel/Message"));
+        gauge.fillAmount = 0.005f;
+        Host.Run(6);
+        Assert.True(On(D + "Fuel/FuelRunOut") && !Truck.engineRunning);
     }
 
     [Fact]

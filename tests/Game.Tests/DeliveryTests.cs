@@ -117,6 +117,16 @@ public class DeliveryTests : GameTest
     }
 
     [Fact]
+    public void AnEntryPieceCountsFromItsFarEndInward()
+    {
+        TakeJob();
+        Hitch();
+        Place(-3000, 3870); // 20 m into Bremen's entry, which runs from 150 m south of the centre to the centre
+        Wait(4.05f);
+        Assert.Equal(20, Init._navPercFinishedLength, 1);
+    }
+
+    [Fact]
     public void RouteArrowsAreCopiedUnderEachPieceAndTurnedOnReversedOnes()
     {
         TakeJob();

@@ -120,6 +120,18 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void TrafficBrakeLightsShowWhileTheAIBrakes()
+    {
+        StartGame();
+        var car = Traffic("Car");
+        car.GetComponent<Rigidbody>().velocity = car.transform.forward * 20; // over its cruising speed
+        Host.Run(0.1f);
+        Assert.True(car.brakeLigths.activeSelf);
+        Host.Run(3);
+        Assert.False(car.brakeLigths.activeSelf);
+    }
+
+    [Fact]
     public void TrafficFollowsTheNewTruckAfterASwapInTheGarage()
     {
         Prefs.SetTruckBought("Daf");
