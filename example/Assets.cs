@@ -47,6 +47,13 @@ public static partial class Scenes
         Host.AddAsset("Cubemap", new Cubemap());
     }
 
+    /// <summary>The wipers' placeholder animation: a 1 s sweep with the WiperAnim events at its start and end.</summary>
+    static readonly RuntimeAnimatorController WiperSweep = new RuntimeAnimatorController
+    {
+        animationClips = new[] { new AnimationClip { length = 1, events = new[] {
+            new AnimationEvent { functionName = "StartFrame", time = 0 }, new AnimationEvent { functionName = "EndFrame", time = 1 } } } }
+    };
+
     /// <summary>The player truck: RCC car with cab (Head), body, lights, wipers, upgrade slots and hitch.</summary>
     static GameObject TruckPrefab(string name) => Host.Asset(() =>
     {
@@ -71,8 +78,8 @@ public static partial class Scenes
         Mesh(h, "Interior/Wheel", Mat());
         Off(Mesh(h, "Interior/Wiper/Rain", Mat()));
         Off(Obj(h, "Interior/Wiper/Rain2"));
-        Off(Obj(h, "Interior/Wiper/Wiper1", typeof(Animator), typeof(WiperAnim)));
-        Off(Obj(h, "Interior/Wiper/Wiper2", typeof(Animator), typeof(WiperAnim)));
+        foreach (var w in new[] { "Wiper1", "Wiper2" })
+            Off(Obj(h, "Interior/Wiper/" + w, typeof(Animator), typeof(WiperAnim))).GetComponent<Animator>().runtimeAnimatorController = WiperSweep;
         Obj(h, "Upgrade/Top");
         Obj(t, "Chassis/Upgrade/Middle");
         Obj(t, "Chassis/Upgrade/Bottom");

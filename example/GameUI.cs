@@ -121,9 +121,9 @@ public static partial class Scenes
             if (b == "Time")
                 Btn(ui, "SettingsPanel/Time", s.OnClicked);
             else if (b == "Sound" || b == "Sensitivity")
-                Add<Slider>(ui, "SettingsPanel/" + b);
+                Add<Slider>(ui, "SettingsPanel/" + b).onValueChanged.AddListener(_ => s.OnClicked());
             else
-                Add<Toggle>(ui, "SettingsPanel/" + b);
+                Add<Toggle>(ui, "SettingsPanel/" + b).onValueChanged.AddListener(_ => s.OnClicked());
         }
         D("SettingsPanel/Quit", "Quit");
         Btn(ui, "SettingsPanel/Close", () => settings.SetActive(false));

@@ -51,5 +51,6 @@ public static partial class Scenes
         wi.selected = new Sprite();
         var me = Add<Toggle>(ui, "LeaderBoard/Show/Me");
         me.isOn = true;
+        me.onValueChanged.AddListener(_ => wi.ChangeLeaderBoard("Me"));
     }
 }

@@ -89,6 +89,8 @@ namespace UnityEngine
             foreach (Coroutine c in running.ToList())
                 if (!c.done && c.resumeFrame <= frame && Time.time >= c.resumeTime && (c.waitFor == null || c.waitFor.done))
                     Step(c);
+            foreach (Animator a in Breadth().SelectMany(o => o.components.OfType<Animator>()).ToList())
+                if (!a.destroying && a.isActiveAndEnabled) a.Advance(Time.deltaTime);
             Broadcast("LateUpdate", true);
             EndOfFrame();
         }
@@ -240,7 +242,7 @@ namespace UnityEngine
             Console.Error.WriteLine("Exception: " + e);
         }
 
-        static void SendToObject(GameObject go, string message, params object[] args)
+        internal static void SendToObject(GameObject go, string message, params object[] args)
         {
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
                 if (!mb.destroying) Send(mb, message, args);

@@ -153,12 +153,51 @@ namespace UnityEngine
         public static float volume { get; set; } = 1;
     }
 
-    public class RuntimeAnimatorController : Object { }
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
 
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+
+    /// <summary>
+    /// Plays the first clip of its controller, looping, at speed × deltaTime a frame, and sends each clip event
+    /// to the object's scripts as the play time passes it.
+    /// </summary>
     public class Animator : Behaviour
     {
+        float playTime;
+
         public float speed { get; set; } = 1;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        internal void Advance(float deltaTime)
+        {
+            AnimationClip clip = runtimeAnimatorController?.animationClips.FirstOrDefault();
+            if (clip == null || clip.length <= 0) return;
+            float from = playTime, to = playTime + speed * deltaTime;
+            while (from < to)
+            {
+                bool wraps = to >= clip.length;
+                foreach (AnimationEvent e in clip.events)
+                    if (e.time >= from && (e.time < to || (wraps && e.time <= clip.length)))
+                        Host.SendToObject(gameObject, e.functionName);
+                if (!wraps) break;
+                from = 0;
+                to -= clip.length;
+            }
+            playTime = to;
+        }
     }
 
     public class Animation : Behaviour

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's UI, events and scene manager. Widgets keep their state (text, fill, value);
-// a button's onClick holds listeners that Invoke calls in order.
+// a button's onClick holds listeners that Invoke calls in order; a toggle or slider calls its onValueChanged
+// listeners when its isOn or value changes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +9,7 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class UnityEvent
@@ -20,6 +22,19 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToList()) call();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in listeners.ToList()) call(arg0);
         }
     }
 }
@@ -70,16 +85,42 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        bool on;
+
+        public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
+
+        public bool isOn
+        {
+            get => on;
+            set
+            {
+                if (on == value) return;
+                on = value;
+                onValueChanged.Invoke(on);
+            }
+        }
     }
 
     public class Slider : Selectable
     {
         float current;
 
+        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
+
         public float minValue { get; set; }
         public float maxValue { get; set; } = 1;
-        public float value { get => current; set => current = Mathf.Clamp(value, minValue, maxValue); }
+
+        public float value
+        {
+            get => current;
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (v == current) return;
+                current = v;
+                onValueChanged.Invoke(current);
+            }
+        }
     }
 }
 

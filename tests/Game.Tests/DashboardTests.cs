@@ -140,8 +140,7 @@ public class DashboardTests : GameTest
         Host.Run(1);
         Assert.Equal(C(255, 255, 255), Get<Image>("UI/OtherButtons/Wiper").color);
         Assert.False(sound.isPlaying);
-        Assert.True(wiper.gameObject.activeSelf); // until the sweep ends
-        wiper.GetComponent<WiperAnim>().EndFrame();
+        Host.Run(1); // the sweep's end hides it
         Assert.False(wiper.gameObject.activeSelf);
     }
 

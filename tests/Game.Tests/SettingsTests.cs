@@ -4,12 +4,13 @@ using UnityEngine.UI;
 using UnityEngine.PostProcessing;
 using Xunit;
 
-// Issue 13: the settings controls, each calling its SettingMenuButtons.OnClicked as its Toggle/Slider event would.
+// Issues 13 and 19: the settings controls, each calling its SettingMenuButtons.OnClicked through its Toggle/Slider event.
 public class SettingsTests : GameTest
 {
     static SettingMenuButtons Setting(string b) => Get<SettingMenuButtons>("UI/SettingsPanel/" + b);
-    static void Click(string b, bool on = true) { Setting(b).GetComponent<Toggle>().isOn = on; Setting(b).OnClicked(); }
-    static void Slide(string b, float v) { Setting(b).GetComponent<Slider>().value = v; Setting(b).OnClicked(); }
+    // Switches the toggle on (one already on is switched off first).
+    static void Click(string b) { var t = Setting(b).GetComponent<Toggle>(); t.isOn = false; t.isOn = true; }
+    static void Slide(string b, float v) => Setting(b).GetComponent<Slider>().value = v;
     static Material Body => Truck.transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial;
     static TOD_Sky Sky => Get<TOD_Sky>("Assets/Sky Dome");
     static PostProcessingProfile Profile => Camera.main.GetComponent<PostProcessingBehaviour>().profile;
@@ -122,9 +123,13 @@ public class SettingsTests : GameTest
     public void ToggleOffOrNoTriggerChangesNothingAndTheNextStartLoadsWhatWasSaved()
     {
         StartGame();
-        Click("QualityLow", false);
-        Click("ShadowOff", false);
-        Click("GearManual", false);
+        foreach (var b in new[] { "QualityLow", "ShadowOff", "GearManual" })
+        {
+            Setting(b).triggerChange = false;
+            Click(b);
+            Setting(b).triggerChange = true;
+            Setting(b).GetComponent<Toggle>().isOn = false;
+        }
         Setting("Sound").triggerChange = false;
         Slide("Sound", 0.2f);
         Assert.Equal(("", "", "Auto", 1f), (Prefs.Quality, Prefs.Shadows, Prefs.Gear, AudioListener.volume));

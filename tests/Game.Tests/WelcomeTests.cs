@@ -113,14 +113,12 @@ public class WelcomeTests : GameTest
         Host.AddScore(Board, "q1", "Fast", 20000);
         Welcome.ChangeLeaderBoard("Me"); // already shown
         Assert.Equal("Driver8", Top());
-        toggle.isOn = false;
-        Welcome.ChangeLeaderBoard("Top");
+        toggle.isOn = false; // its event shows Top
         Assert.Equal("Fast", Top());
         Host.AddScore(Board, "q2", "Faster", 30000);
-        Welcome.ChangeLeaderBoard("Top");
+        Welcome.ChangeLeaderBoard("Top"); // already shown
         Assert.Equal("Fast", Top());
         toggle.isOn = true;
-        Welcome.ChangeLeaderBoard("Me");
         Assert.Equal("Faster", Top());
     }
 
