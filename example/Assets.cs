@@ -88,6 +88,10 @@ public static partial class Scenes
         foreach (var l in new[] { "HeadLight", "Brake", "Reverse", "IndicatorLeft", "IndicatorRight" })
             Off(Obj(t, "Chassis/Lights/" + l));
         Obj(t, "Chassis/Shadow");
+        // Ground splat check: a trigger just under the wheels that reaches the ground pieces (layer 10) below the road.
+        var splat = Obj(t, "Chassis/Splat", typeof(CheckSplat));
+        Box(splat, new Vector3(0, -0.3f, 0), new Vector3(2.5f, 0.5f, 6.5f), true);
+        splat.GetComponent<CheckSplat>().grass = Mat();
         Wheels(t, new[] { "FL", "FR", "RL", "RR" }, 1.5f, 4);
         // Hitch (fifth wheel): a trigger that shows the connect button near a trailer's "ConnectCollider".
         var hitch = Obj(t, "Static/ConnectPoint", typeof(ConnectCollider));

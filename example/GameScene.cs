@@ -1,4 +1,4 @@
-// The game scene: sky, weather and menu map (Assets), map, trigger areas of the nine cities,
+// The game scene: sky, weather and menu map (Assets), map, trigger areas of the nine cities, ground splats,
 // the UI (dashboard, controls, panels, job board, garage), the truck container with the main
 // camera, traffic, and the minimap camera. Roots are made in this order so that the sky exists
 // before Init.Awake reads it.
@@ -107,6 +107,16 @@ public static partial class Scenes
         }
         // The first run starts at Berlin's depot.
         areas.Find("SpawnPoints/Berlin/TruckSpawn").gameObject.tag = "SpawnPoint";
+
+        // Two ground splats (layer 10) south of Berlin's depot, just below the road.
+        var terrain = Root("Ground");
+        for (int i = 1; i <= 2; i++)
+        {
+            var ground = At(Mesh(terrain, "Splat" + i, Mat()), Pos(Custom.Cities.Berlin) + new Vector3(-10, 0, -40 - 12 * i));
+            ground.layer = LayerMask.NameToLayer("Ground");
+            ground.AddComponent<SplatChange>().materials = new[] { Mat(), Mat() };
+            Box(ground, new Vector3(0, -0.6f, 0), new Vector3(10, 1, 10), false);
+        }
 
         // One repair shop and one fuel station, just outside Berlin's depot.
         foreach (var (type, dx) in new[] { ("Repair", 60f), ("Gas", -60f) })

@@ -167,7 +167,7 @@ public static partial class Scenes
         var panel = Obj(n, "Panel");
         Txt(n, "Panel/Profile/Panel/Balance");
         Obj(n, "Panel/NoJob");
-        Add<Slider>(n, "Panel/CurrentJob/Perc");
+        Add<Slider>(n, "Panel/CurrentJob/Perc").maxValue = 100; // the route progress in percent
         Txt(n, "Panel/CurrentJob/Perc/Fill Area/Fill/Km");
         Img(n, "Panel/CurrentJob/Trailer");
         foreach (var p in new[] { "Path", "Reward/Value", "Km/Value", "CargoDamage/Value", "KMP/Value", "Warn/Sure/Text" })
@@ -267,7 +267,8 @@ public static partial class Scenes
             Btn(d, "Colors/Body/" + c, () => td.ChangeColor(c));
             Btn(d, "Colors/Head/" + c, () => td.ChangeHeadColor(c));
         }
-        Off(Obj(d, "NoMoney"));
+        var noMoney = Off(Obj(d, "NoMoney"));
+        Btn(d, "NoMoney/Ok", () => noMoney.SetActive(false));
         var sure = Obj(d, "Sure");
         Btn(d, "Apply", () => sure.SetActive(true));
         Txt(d, "Apply/Text");

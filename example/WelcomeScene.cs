@@ -31,6 +31,7 @@ public static partial class Scenes
         Off(Obj(ui, "LeaderBoard/Error"));
         // Row template of the leaderboard (kept by name when the list is cleared).
         var user = Obj(ui, "LeaderBoard/Users/User", typeof(Image));
+        Add<RectTransform>(ui, "LeaderBoard/Users").sizeDelta = new Vector2(450, 490); // 7 rows of 60 px under a 70 px gap
         Add<RawImage>(user.transform, "Img");
         foreach (var p in new[] { "Rank/Text", "Distance", "UserName" })
             Txt(user.transform, p);

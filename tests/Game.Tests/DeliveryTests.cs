@@ -117,6 +117,18 @@ public class DeliveryTests : GameTest
     }
 
     [Fact]
+    public void TheCurrentTabShowsTheRouteProgressInPercent()
+    {
+        TakeJob();
+        Hitch();
+        Place(1000, 3560); // 60 m up the exit
+        Wait(4.05f);
+        Tap("UI/Pause");
+        Tap(Nav + "Jobs/Tabs/Current");
+        Assert.Equal(Init._navYuzde, Get<Slider>(Nav + "Panel/CurrentJob/Perc").value, 3);
+    }
+
+    [Fact]
     public void AnEntryPieceCountsFromItsFarEndInward()
     {
         TakeJob();

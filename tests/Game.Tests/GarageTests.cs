@@ -208,6 +208,8 @@ public class GarageTests : GameTest
         Tap(D + "Apply");
         Tap(D + "Sure/Bg/Yes");
         Assert.True(Shown(D + "NoMoney") && Prefs.TruckTopItem == 0);
+        Tap(D + "NoMoney/Ok");
+        Assert.False(Shown(D + "NoMoney"));
 
         Prefs.Money = 2500;
         Tap(D + "Sure/Bg/Yes");

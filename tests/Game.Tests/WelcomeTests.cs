@@ -100,6 +100,8 @@ public class WelcomeTests : GameTest
 
         Transform[] rows = Rows();
         Assert.Equal(7, rows.Length);
+        var rects = rows.Select(r => r.GetComponent<RectTransform>()).ToArray(); // one under the other
+        Assert.All(rects.Zip(rects.Skip(1)), p => Assert.True(p.First.sizeDelta.y > 0 && p.Second.anchoredPosition.y <= p.First.anchoredPosition.y - p.First.sizeDelta.y));
         Text Cell(int row, string path) => rows[row].Find(path).GetComponent<Text>();
         Assert.Equal(("1", "Driver8"), (Cell(0, "Rank/Text").text, Cell(0, "UserName").text));
         Assert.Contains("8,000 KM", Cell(0, "Distance").text);

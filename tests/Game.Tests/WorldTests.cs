@@ -120,6 +120,19 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void DrivingOverAGroundSplatShowsItsMaterialsAndLeavingItShowsGrass()
+    {
+        StartGame();
+        var splat = Obj("Ground/Splat1");
+        Truck.transform.position = splat.transform.position;
+        Host.Frame(0.05f);
+        Assert.Equal(splat.GetComponent<SplatChange>().materials, splat.GetComponent<MeshRenderer>().sharedMaterials);
+        Truck.transform.position += new Vector3(0, 0, 30);
+        Host.Frame(0.05f);
+        Assert.Same(Truck.GetComponentInChildren<CheckSplat>().grass, splat.GetComponent<MeshRenderer>().sharedMaterial);
+    }
+
+    [Fact]
     public void TrafficBrakeLightsShowWhileTheAIBrakes()
     {
         StartGame();
