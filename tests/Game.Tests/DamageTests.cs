@@ -9,7 +9,7 @@ public class DamageTests : GameTest
     GameObject wall;
 
     static Transform Trailer => GameObject.FindWithTag("Trailer").transform;
-    static float Gauge => Get<Image>(D + "TruckDamage/Radial").fillAmount;
+    static float Gauge { get => Get<Image>(D + "TruckDamage/Radial").fillAmount; set => Get<Image>(D + "TruckDamage/Radial").fillAmount = value; }
 
     // Drives the truck at speed m/s along dir, through the physics step, into a new wall (a plain
     // BoxCollider) 0.5 m beyond face, and stops it there.
@@ -60,7 +60,7 @@ public class DamageTests : GameTest
         Assert.False(On(D + "TruckDamage/Wreck") || On("UI/RepairGas"));
 
         Host.Run(3);
-        Get<Image>(D + "TruckDamage/Radial").fillAmount = 0.04f; // worn again: the next hit wrecks it again
+        Gauge = 0.04f; // worn again: the next hit wrecks it again
         Front(50);
         Assert.True(On(D + "TruckDamage/Wreck") && !Truck.engineRunning);
     }
@@ -84,7 +84,7 @@ public class DamageTests : GameTest
         Host.Run(10);
         Assert.False(On(D + "TruckDamage/Message"));
 
-        Get<Image>(D + "TruckDamage/Radial").fillAmount = 0.32f; // repaired above 30 %: the next drop warns again
+        Gauge = 0.32f; // repaired above 30 %: the next drop warns again
         Front(40);
         Assert.True(On(D + "TruckDamage/Message"));
     }
