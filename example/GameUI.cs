@@ -123,7 +123,12 @@ public static partial class Scenes
             else if (b == "Sound" || b == "Sensitivity")
                 Add<Slider>(ui, "SettingsPanel/" + b).onValueChanged.AddListener(_ => s.OnClicked());
             else
-                Add<Toggle>(ui, "SettingsPanel/" + b).onValueChanged.AddListener(_ => s.OnClicked());
+            {
+                // One toggle group per choice set (QualityGroup, ResGroup, ShadowGroup, ...).
+                var t = Add<Toggle>(ui, "SettingsPanel/" + b);
+                t.group = Add<ToggleGroup>(ui, "SettingsPanel/" + new string(b.TakeWhile((c, i) => i == 0 || char.IsLower(c)).ToArray()) + "Group");
+                t.onValueChanged.AddListener(_ => s.OnClicked());
+            }
         }
         D("SettingsPanel/Quit", "Quit");
         Btn(ui, "SettingsPanel/Close", () => settings.SetActive(false));

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's UI, events and scene manager. Widgets keep their state (text, fill, value);
 // a button's onClick holds listeners that Invoke calls in order; a toggle or slider calls its onValueChanged
-// listeners when its isOn or value changes.
+// listeners when its isOn or value changes. Switching on a toggle that has a ToggleGroup switches the group's
+// other toggles off first (a toggle can still be switched off by hand; the group has no allowSwitchOff).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,11 +84,28 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
+    public class ToggleGroup : EventSystems.UIBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
+    }
+
     public class Toggle : Selectable
     {
         bool on;
+        ToggleGroup toggleGroup;
 
         public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
+
+        public ToggleGroup group
+        {
+            get => toggleGroup;
+            set
+            {
+                toggleGroup?.toggles.Remove(this);
+                toggleGroup = value;
+                toggleGroup?.toggles.Add(this);
+            }
+        }
 
         public bool isOn
         {
@@ -96,6 +114,10 @@ namespace UnityEngine.UI
             {
                 if (on == value) return;
                 on = value;
+                if (on && toggleGroup != null)
+                    foreach (var other in toggleGroup.toggles.ToList())
+                        if (other != this)
+                            other.isOn = false;
                 onValueChanged.Invoke(on);
             }
         }

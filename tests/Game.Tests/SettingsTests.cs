@@ -4,12 +4,13 @@ using UnityEngine.UI;
 using UnityEngine.PostProcessing;
 using Xunit;
 
-// Issues 13 and 19: the settings controls, each calling its SettingMenuButtons.OnClicked through its Toggle/Slider event.
+// Issues 13, 19 and 23: the settings controls, each calling its SettingMenuButtons.OnClicked through its Toggle/Slider event;
+// each choice set is one toggle group.
 public class SettingsTests : GameTest
 {
     static SettingMenuButtons Setting(string b) => Get<SettingMenuButtons>("UI/SettingsPanel/" + b);
-    // Switches the toggle on (one already on is switched off first).
-    static void Click(string b) { var t = Setting(b).GetComponent<Toggle>(); t.isOn = false; t.isOn = true; }
+    // Switches the toggle on, as a tap does; its group switches the set's other toggles off.
+    static void Click(string b) => Setting(b).GetComponent<Toggle>().isOn = true;
     static void Slide(string b, float v) => Setting(b).GetComponent<Slider>().value = v;
     static Material Body => Truck.transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial;
     static TOD_Sky Sky => Get<TOD_Sky>("Assets/Sky Dome");
@@ -37,6 +38,7 @@ public class SettingsTests : GameTest
         Assert.Equal((3, false, 1f, "Medium"), (QualitySettings.GetQualityLevel(), Body.IsKeywordEnabled("_SPECULARHIGHLIGHTS_OFF"), Body.GetFloat("_SpecularHighlights"), Prefs.Quality));
         Assert.Equal(new[] { "Standard", "Standard", "Standard", "Standard", "Standard (Specular setup)" }, Shaders());
         Click("QualityLow");
+        Assert.Equal((0, "Low", false), (QualitySettings.GetQualityLevel(), Prefs.Quality, Setting("QualityMedium").GetComponent<Toggle>().isOn));
         Click("QualityHigh");
         Assert.Equal((6, false, 1f, "High"), (QualitySettings.GetQualityLevel(), Body.IsKeywordEnabled("_SPECULARHIGHLIGHTS_OFF"), Body.GetFloat("_SpecularHighlights"), Prefs.Quality));
         Assert.Equal(new[] { "Standard", "Standard", "Standard", "Standard", "Standard (Specular setup)" }, Shaders());
@@ -65,6 +67,8 @@ public class SettingsTests : GameTest
         Assert.Equal((LightShadows.None, "Off"), (Shadows, Prefs.Shadows));
         Click("ShadowOn");
         Assert.Equal((LightShadows.Hard, "On"), (Shadows, Prefs.Shadows));
+        Click("ShadowOff");
+        Assert.Equal((LightShadows.None, "Off"), (Shadows, Prefs.Shadows));
     }
 
     [Fact]
