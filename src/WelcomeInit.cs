@@ -369,7 +369,12 @@ public class WelcomeInit : MonoBehaviour {
             }
             //destroy objs
             string userId = Social.localUser.id;
-            Social.LoadScores("LEADERBOARD_ID_DISTANCE_DRIVEN", scores => SetLeaderList(scores.Select(s => s.userID).ToList(), scores, userId));
+            Social.LoadScores("LEADERBOARD_ID_DISTANCE_DRIVEN", scores => {
+                // "Me" starts three places above the player's rank (Skip takes a negative count as 0: near the top, or no score).
+                if (type == "Me")
+                    scores = scores.Skip(System.Array.FindIndex(scores, s => s.userID == userId) - 3).ToArray();
+                SetLeaderList(scores.Select(s => s.userID).ToList(), scores, userId);
+            });
 
         }
     }

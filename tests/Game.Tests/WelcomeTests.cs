@@ -91,37 +91,36 @@ public class WelcomeTests : GameTest
     }
 
     [Fact]
-    public void LeaderboardListsSevenRowsAndSwitchesBetweenMeAndTopOnce()
+    public void LeaderboardShowsMeAroundThePlayerAndTopFromRankOneSwitchingOnce()
     {
-        for (int i = 1; i <= 8; i++)
-            Host.AddScore(Board, "p" + i, "Driver" + i, 1000 * i);
-        Host.AddScore(Board, Social.localUser.id, Social.localUser.userName, 6500);
-        LoadWelcome();
+        for (int i = 1; i <= 11; i++)
+            Host.AddScore(Board, "p" + i, "Driver" + i, 10000 * i);
+        Host.AddScore(Board, Social.localUser.id, Social.localUser.userName, 500); // rank 12 of 12
+        LoadWelcome(); // the Me toggle is on at start
 
-        Transform[] rows = Rows();
-        Assert.Equal(7, rows.Length);
-        var rects = rows.Select(r => r.GetComponent<RectTransform>()).ToArray(); // one under the other
-        Assert.All(rects.Zip(rects.Skip(1)), p => Assert.True(p.First.sizeDelta.y > 0 && p.Second.anchoredPosition.y <= p.First.anchoredPosition.y - p.First.sizeDelta.y));
-        Text Cell(int row, string path) => rows[row].Find(path).GetComponent<Text>();
-        Assert.Equal(("1", "Driver8"), (Cell(0, "Rank/Text").text, Cell(0, "UserName").text));
-        Assert.Contains("8,000 KM", Cell(0, "Distance").text);
-        Assert.Equal((Social.localUser.userName, Color.white), (Cell(2, "UserName").text, Cell(2, "UserName").color)); // the player's own row
-        Assert.Same(Welcome.selected, rows[2].GetComponent<Image>().sprite);
-        Assert.NotSame(Welcome.selected, rows[3].GetComponent<Image>().sprite);
+        string[] Ranks() { Host.Frame(); return Rows().Select(r => r.Find("Rank/Text").GetComponent<Text>().text).ToArray(); }
+        Text Cell(int row, string path) => Rows()[row].Find(path).GetComponent<Text>();
+        Assert.Equal(new[] { "9", "10", "11", "12" }, Ranks());
+        Assert.Equal((Social.localUser.userName, Color.white), (Cell(3, "UserName").text, Cell(3, "UserName").color)); // the player's own row
+        Assert.Same(Welcome.selected, Rows()[3].GetComponent<Image>().sprite);
+        Assert.NotSame(Welcome.selected, Rows()[2].GetComponent<Image>().sprite);
         Assert.False(Obj("UI/LeaderBoard").transform.Find("Loading").gameObject.activeSelf);
 
-        string Top() { Host.Frame(); return Rows()[0].Find("UserName").GetComponent<Text>().text; }
         var toggle = Get<Toggle>("UI/LeaderBoard/Show/Me");
-        Host.AddScore(Board, "q1", "Fast", 20000);
+        Host.AddScore(Board, "q1", "Fast", 200000);
         Welcome.ChangeLeaderBoard("Me"); // already shown
-        Assert.Equal("Driver8", Top());
-        toggle.isOn = false; // its event shows Top
-        Assert.Equal("Fast", Top());
-        Host.AddScore(Board, "q2", "Faster", 30000);
+        Assert.Equal("9", Ranks()[0]);
+        toggle.isOn = false; // its event shows Top: the first 7, one under the other
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, Ranks());
+        var rects = Rows().Select(r => r.GetComponent<RectTransform>()).ToArray();
+        Assert.All(rects.Zip(rects.Skip(1)), p => Assert.True(p.First.sizeDelta.y > 0 && p.Second.anchoredPosition.y <= p.First.anchoredPosition.y - p.First.sizeDelta.y));
+        Assert.Equal("Fast", Cell(0, "UserName").text);
+        Assert.Contains("200,000 KM", Cell(0, "Distance").text);
+        Host.AddScore(Board, "q2", "Faster", 300000);
         Welcome.ChangeLeaderBoard("Top"); // already shown
-        Assert.Equal("Fast", Top());
+        Assert.Equal("Fast", Cell(0, "UserName").text);
         toggle.isOn = true;
-        Assert.Equal("Faster", Top());
+        Assert.Equal(new[] { "11", "12", "13", "14" }, Ranks());
     }
 
     static void DeliverHitchedJob(string from, string to)
