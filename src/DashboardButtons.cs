@@ -289,7 +289,8 @@ public class DashboardButtons : MonoBehaviour
                     return;
 
                 carController.StopCoroutine("ChangingGear");
-                carController.StartCoroutine("ChangingGear", carController.currentGear + 1);
+                // From reverse the next gear is the first forward one.
+                carController.StartCoroutine("ChangingGear", carController.direction == -1 ? 0 : carController.currentGear + 1);
 
                 carController.transform.Find("Sounds/Reverse").gameObject.SetActive(false);
                 carController.transform.Find("Sounds/Reverse").GetComponent<AudioSource>().Stop();
@@ -438,6 +439,8 @@ public class DashboardButtons : MonoBehaviour
                 int cost = (int)((1 - GameObject.Find("UI/DashBoard/Fuel/Radial").GetComponent<Image>().fillAmount) * 1080d);
                 GameObject.Find("UI/RepairGas/Bg/Watch/Text").GetComponent<Text>().text = "观看视频";
                 GameObject.Find("UI/RepairGas/Bg/Watch/").GetComponent<Button>().interactable = true;
+                // A station may have switched Pay off; on the road it always works.
+                GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().interactable = true;
 
                 GameObject.Find("UI/RepairGas/Bg/Pay/Text").GetComponent<Text>().text = "支付 " + TsTools.MoneyStr(cost + 500);
                 GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().onClick.AddListener(() => GasService(false, cost));
@@ -458,6 +461,7 @@ public class DashboardButtons : MonoBehaviour
                 int cost2 = (int)((1 - Prefs.TruckDamage) * 500d);
                 GameObject.Find("UI/RepairGas/Bg/Watch/Text").GetComponent<Text>().text = "看视频";
                 GameObject.Find("UI/RepairGas/Bg/Watch/").GetComponent<Button>().interactable = true;
+                GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().interactable = true;
 
                 GameObject.Find("UI/RepairGas/Bg/Pay/Text").GetComponent<Text>().text = "支付 " + TsTools.MoneyStr(cost2 + 500);
                 GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().onClick.AddListener(() => RepairService(false, cost2));
@@ -605,7 +609,7 @@ public class DashboardButtons : MonoBehaviour
             // An already running blink loop reads `signal` on every tick, so changing direction
             // only needs the new value. Starting a second loop would double the blink rate.
             if (!blinking)
-                StartCoroutine(LightBlinking(.5f));
+                StartCoroutine("LightBlinking", .5f);
         }
 
         if (blinking)
@@ -616,9 +620,8 @@ public class DashboardButtons : MonoBehaviour
 
         else
         {
-            // StopAllCoroutines also ends the blink loop and any CheckCC loop or pending _CancelCC
-            // on this component.
-            StopAllCoroutines();
+            // Only the blink loop ends; a CheckCC loop or pending _CancelCC keeps running.
+            StopCoroutine("LightBlinking");
             carController.transform.Find("Sounds/Blinker").gameObject.SetActive(false);
         }
     }

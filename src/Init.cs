@@ -255,9 +255,11 @@ public class Init : MonoBehaviour
             // -1 keeps the screen from sleeping while driving.
             Screen.sleepTimeout = -1;
         }
-        catch
+        catch (Exception e)
         {
-
+            // A failed step is logged, and the black transition still fades out.
+            Debug.Log(e);
+            isMapSet = true;
         }
     }
 
@@ -598,9 +600,9 @@ public class Init : MonoBehaviour
             nav.transform.rotation = Quaternion.Euler(180, 0, 0);
             nav.transform.position = new Vector3(0, -2, 0);
 
-            // The new object is found by name here, so it has to be named before this line.
+            // The new object itself is hidden, not the earlier one that is still being destroyed.
             if (!setActive)
-                GameObject.Find("NavigationPath").SetActive(false);
+                nav.SetActive(false);
 
             GameObject res = Resources.Load("Navigation") as GameObject;
 
@@ -1197,7 +1199,8 @@ public class Init : MonoBehaviour
         isBloomOn = Prefs.Bloom;
         if (isColorGradingOn || isBloomOn)
         {
-            if (!gameObject.GetComponent<PostProcessingBehaviour>())
+            behaviour = gameObject.GetComponent<PostProcessingBehaviour>();
+            if (!behaviour)
             {
                 behaviour = gameObject.AddComponent<PostProcessingBehaviour>();
             }

@@ -129,14 +129,14 @@ public class RCC_DashboardInputs : MonoBehaviour {
             if (isKmh)
                 KMHLabelInside.text = currentCarController.speed <= 199.0 ? _kmhStrings[(int)currentCarController.speed] : ((int)currentCarController.speed).ToString();
             else
-                KMHLabelInside.text = _kmhStrings[(int)(currentCarController.speed * 0.62f)];
+                KMHLabelInside.text = currentCarController.speed * 0.62f <= 199.0 ? _kmhStrings[(int)(currentCarController.speed * 0.62f)] : ((int)(currentCarController.speed * 0.62f)).ToString();
         }
         else
         {
             if (isKmh)
                 KMHLabel.text = currentCarController.speed <= 199.0 ? _kmhStrings[(int)currentCarController.speed] : ((int)currentCarController.speed).ToString();
             else
-                KMHLabel.text = _kmhStrings[(int)(currentCarController.speed * 0.62f)];
+                KMHLabel.text = currentCarController.speed * 0.62f <= 199.0 ? _kmhStrings[(int)(currentCarController.speed * 0.62f)] : ((int)(currentCarController.speed * 0.62f)).ToString();
         }
 
 

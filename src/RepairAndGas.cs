@@ -43,6 +43,8 @@ public class RepairAndGas : MonoBehaviour
                 // (1 - 0.6) * 500 = 200.
                 int cost = (int)((1 - Prefs.TruckDamage) * (price * 500));
                 GameObject.Find ("UI/RepairGas/Bg/Pay/Text").GetComponent<Text> ().text = "支付 " + cost.MoneyStr();
+                // Pay works only while the money covers the cost.
+                GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().interactable = Prefs.Money >= cost;
                 GameObject.Find ("UI/RepairGas/Bg/Text").GetComponent<Text> ().text = "你想修卡车吗？这要花很多钱 " + cost.MoneyStr() + " \r\n\r\n 或者，你可以观看广告视频 或者 <color=#008000ff>免费</color> 修理";
             }
             else
@@ -60,15 +62,18 @@ public class RepairAndGas : MonoBehaviour
                 // L.
                 int cost = (int)((1 - Prefs.Fuel) * (price * 800));
                 GameObject.Find ("UI/RepairGas/Bg/Pay/Text").GetComponent<Text> ().text = "支付 " + cost.MoneyStr();
+                GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().interactable = Prefs.Money >= cost;
                 GameObject.Find("UI/RepairGas/Bg/Text").GetComponent<Text>().text = "你想给你的卡车加油吗?\n\n 所需燃料 : " + (int)(cost / price) + " L\n总成本 : " + cost.MoneyStr() + " \r\n\r\n 或者，你也可以观看广告视频 <color=#008000ff>免费</color> 加油";
             }
         }
     }
     /// <summary>
-    /// This fires for any collider leaving, not only the player, and it always hides the panel.
+    /// Only the player leaving hides the panel.
     /// </summary>
     void OnTriggerExit (Collider other) 
     {
+        if (other.tag != "PlayerTraffic")
+            return;
         hasEntered = false; 
         GameObject.Find("UI").transform.Find("RepairGas").gameObject.SetActive (false);
     }

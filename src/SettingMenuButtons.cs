@@ -116,8 +116,9 @@ public class SettingMenuButtons : MonoBehaviour {
                 if(GetComponent<Toggle>().isOn) {
                     Prefs.Gear = "Auto";
                     // FindObjectOfType returns a single car, so with several controllers in the
-                    // scene only that one changes.
-                    GameObject.FindObjectOfType<RCC_CarControllerV3>().automaticGear = true;
+                    // scene only that one changes; with none, only the panels switch.
+                    if (GameObject.FindObjectOfType<RCC_CarControllerV3>())
+                        GameObject.FindObjectOfType<RCC_CarControllerV3>().automaticGear = true;
                     (GameObject.Find("UI/Controls").transform.Find("Gear") as Transform).gameObject.SetActive(true);
                     (GameObject.Find("UI/Controls").transform.Find("ManualGear") as Transform).gameObject.SetActive(false);
                 }
@@ -127,7 +128,8 @@ public class SettingMenuButtons : MonoBehaviour {
             case "GearManual":
                 if(GetComponent<Toggle>().isOn) {
                     Prefs.Gear = "Manual";
-                    GameObject.FindObjectOfType<RCC_CarControllerV3>().automaticGear = false;
+                    if (GameObject.FindObjectOfType<RCC_CarControllerV3>())
+                        GameObject.FindObjectOfType<RCC_CarControllerV3>().automaticGear = false;
                     (GameObject.Find("UI/Controls").transform.Find("Gear") as Transform).gameObject.SetActive(false);
                     (GameObject.Find("UI/Controls").transform.Find("ManualGear") as Transform).gameObject.SetActive(true);
                 }               
@@ -145,6 +147,10 @@ public class SettingMenuButtons : MonoBehaviour {
     /// </summary>
     public static void SetQuality(string quality) {
         if(quality == "QualityLow") {
+            // With no player car, Low and Medium return before anything changes, as High does.
+            if(!FindObjectOfType<RCC_CarControllerV3>())
+                return;
+
             // Changes to sharedMaterial reach every renderer that uses the material, and in the
             // editor they are written into the material asset itself.
             QualitySettings.SetQualityLevel(0);
@@ -198,6 +204,9 @@ public class SettingMenuButtons : MonoBehaviour {
             Prefs.Quality = "Low";
 
         } else if(quality == "QualityMedium") {
+            if(!FindObjectOfType<RCC_CarControllerV3>())
+                return;
+
             QualitySettings.SetQualityLevel(3);
             (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
             (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");

@@ -231,10 +231,11 @@ public class TSSimpleCar2 : MonoBehaviour {
 	void OnEnable(){
 	
 		// Skipped on the first two enables. From the third enable on, the old trailer is replaced
-		// by a new random one and the AI size is updated.
+		// by a new random one, whose signals UpdateTS takes, and the AI size is updated.
 		if (hasTrailer && enabledTimes > 1) {
 			Destroy (trailer.gameObject);
 			SetTrailer ();
+			UpdateTS ();
 			trafficAI.SetCarSizeAndReferencePoints (true, trailer.transform);
 		}
 
@@ -271,7 +272,7 @@ public class TSSimpleCar2 : MonoBehaviour {
 			transform.Find ("Chassis").GetComponent<MeshRenderer> ().sharedMaterial.shader = Shader.Find (shader);
 			// This writes to the shared material, so the picked paint applies to every truck using
 			// it.
-			transform.Find ("Chassis").GetComponent<MeshRenderer> ().sharedMaterial.SetTexture ("_DetailAlbedoMap", Resources.Load ("Truck/Colors/" + tColor [Random.Range (0, 5)]) as Texture);
+			transform.Find ("Chassis").GetComponent<MeshRenderer> ().sharedMaterial.SetTexture ("_DetailAlbedoMap", Resources.Load ("Truck/Colors/" + tColor [Random.Range (0, tColor.Length)]) as Texture);
 		} else {
 			// .material gives this car its own material copy, so its random colour stays separate.
 			transform.Find ("Chassis").GetComponent<MeshRenderer> ().material.shader = Shader.Find (shader);

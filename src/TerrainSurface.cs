@@ -46,7 +46,7 @@ public class TerrainSurface : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Ties keep the lower index, and if every weight is zero the result is 0.
+	/// Ties keep the lower index, and if every weight is zero or there is no terrain the result is 0.
 	/// </summary>
 	public static int GetMainTexture (Vector3 worldPos)
 	{
@@ -58,7 +58,7 @@ public class TerrainSurface : MonoBehaviour {
 		int maxIndex = 0;
 
 		// loop through each mix value and find the maximum
-		for(int n=0; n<mix.Length; ++n)
+		for(int n=0; mix != null && n<mix.Length; ++n)
 		{
 			if(mix[n] > maxMix)
 			{

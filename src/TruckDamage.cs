@@ -47,13 +47,12 @@ public class TruckDamage : MonoBehaviour
     {
         if (getDamage)
         {
-            // The cooldown starts before the layer check, so a contact with the Road layer also
-            // blocks damage for the next 3 seconds.
-            getDamage = false;
-            StartCoroutine(LastDamage());
-       
+            // Only a contact off the Road layer starts the 3 second cooldown.
             if (collision.gameObject.layer != layer)
             {
+                getDamage = false;
+                StartCoroutine(LastDamage());
+       
                 if (!isTrailer)
                 {
                     // A repair above its threshold since the last crash clears each flag.

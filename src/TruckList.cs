@@ -496,8 +496,8 @@ public class TruckList : MonoBehaviour {
         Destroy(NewTruck.transform.Find("Chassis(Clone)/Head").GetComponent<ConfigurableJoint>());
         Destroy(NewTruck.transform.Find("Chassis(Clone)/Head").GetComponent<Rigidbody>());
         Destroy(NewTruck.transform.Find("Chassis(Clone)/Head/Interior").gameObject);
-        Destroy(NewTruck.transform.Find("Chassis(Clone)/Body").GetComponent<BoxCollider>());
-        Destroy(NewTruck.transform.Find("Chassis(Clone)/Body").GetComponent<BoxCollider>());
+        foreach (BoxCollider box in NewTruck.transform.Find("Chassis(Clone)/Body").GetComponents<BoxCollider>())
+            Destroy(box);
         Destroy(NewTruck.transform.Find("Chassis(Clone)/Lights").gameObject);
         Destroy(NewTruck.transform.Find("Chassis(Clone)/Shadow").gameObject);
         // Every child is moved to the UI layer so the model shows with the menu UI.

@@ -13,7 +13,7 @@ public class TsTools : MonoBehaviour {
 		if (showDecimal == b) {
 			return "€ "+string.Format("{0:n}", val);
 		} else {
-			return "€ "+string.Format("{0:#,#}", val);
+			return "€ "+string.Format("{0:#,0}", val);
 		}
 	}
 
@@ -23,7 +23,7 @@ public class TsTools : MonoBehaviour {
 			return "0,00";
 		}
 
-		return string.Format("{0:#,#}", val);
+		return string.Format("{0:#,0}", val);
 	}
 
 	public static int XpToLevelUp(int lvl){

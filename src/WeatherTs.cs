@@ -176,14 +176,15 @@ public class WeatherTs : MonoBehaviour
             }
            
 
-            // Each speed is applied once per change, guarded by its flag; switching from 1 to 2
-            // applies speed 2 without clearing isWiperSet.
+            // Each speed is applied once per change, guarded by its flag; applying one speed clears
+            // the other's flag, so switching back applies it again.
             if (!isWiperSet && wiperSpeed == 1)
             {
                 wipers.transform.Find("Wiper1").gameObject.SetActive(true);
                 wipers.transform.Find("Wiper2").gameObject.SetActive(true);
 
                 isWiperSet = true;
+                isWiperSet1 = false;
                 anmtr1.speed = 0.7f;
                 anmtr2.speed = 0.7f;
 
@@ -201,6 +202,7 @@ public class WeatherTs : MonoBehaviour
                 wipers.transform.Find("Wiper2").gameObject.SetActive(true);
 
                 isWiperSet1 = true;
+                isWiperSet = false;
                 anmtr1.speed = 1f;
                 anmtr2.speed = 1f;
                 GetComponent<AudioSource>().pitch = 1f;
@@ -211,9 +213,8 @@ public class WeatherTs : MonoBehaviour
                 }
             }
 
-            // Only isWiperSet is tested, so turning wipers off takes effect only after speed 1 has
-            // been set at some point.
-            if (isWiperSet && wiperSpeed == 0)
+            // Either flag means a speed is running, so turning the wipers off stops it.
+            if ((isWiperSet || isWiperSet1) && wiperSpeed == 0)
             {
                 isWiperSet = false;
                 isWiperSet1 = false;

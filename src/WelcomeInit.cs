@@ -234,8 +234,7 @@ public class WelcomeInit : MonoBehaviour {
 
     /// <summary>
     /// The device score picks the quality only once, when IsQualitySet is 0. Scores up to 12 give
-    /// Low, 12 to 15 give Medium, and 16 or more give High. A score between 15 and 16, such as
-    /// 15.5, matches none of the branches and changes nothing.
+    /// Low, 12 to 15 give Medium, and above 15 give High.
     /// </summary>
     public void SetQuality() {
         if (PlayerPrefs.GetInt("IsQualitySet", 0) == 0) {
@@ -260,7 +259,7 @@ public class WelcomeInit : MonoBehaviour {
                     Prefs.Shadows = "Off";
                     GameObject.Find("UI").transform.Find("Quality/Bg/Medium/Green").gameObject.SetActive(true);
                     GameObject.Find("UI").transform.Find("Quality/Bg/Text").GetComponent<Text>().text = "通过设备分数将质量设置为中。";
-                } else if (score >= 16) {
+                } else if (score > 15) {
                     Prefs.Bloom = true;
                     Prefs.ColorGrading = true;
                     GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().enabled = true;
@@ -286,7 +285,7 @@ public class WelcomeInit : MonoBehaviour {
                 PlayerPrefs.SetInt("qlty", 0);
             } else if (score >= 12 && score <= 15) {
                 PlayerPrefs.SetInt("qlty", 1);
-            } else if (score >= 16) {
+            } else if (score > 15) {
                 PlayerPrefs.SetInt("qlty", 2);
             }
             if (Prefs.ColorGrading) {

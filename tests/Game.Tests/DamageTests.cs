@@ -148,6 +148,12 @@ public class DamageTests : GameTest
         Truck.transform.position += new Vector3(0, 0, 40);
         Host.Frame(0.02f);
         Assert.False(On("UI/RepairGas"));
+
+        // Short of the price, Pay is off.
+        Prefs.Money = 100;
+        Get<Image>(D + "Fuel/Radial").fillAmount = 0.25f;
+        Enter("Gas");
+        Assert.False(Get<Button>("UI/RepairGas/Bg/Pay").interactable);
     }
 
     [Fact]

@@ -142,6 +142,15 @@ public class DashboardTests : GameTest
         Assert.False(sound.isPlaying);
         Host.Run(1); // the sweep's end hides it
         Assert.False(wiper.gameObject.activeSelf);
+
+        // Two taps within one tick go straight to speed 2; the next tap still switches them off.
+        Tap("UI/OtherButtons/Wiper");
+        Tap("UI/OtherButtons/Wiper");
+        Host.Run(1);
+        Assert.Equal(1f, sound.pitch);
+        Tap("UI/OtherButtons/Wiper");
+        Host.Run(2);
+        Assert.False(sound.isPlaying || wiper.gameObject.activeSelf);
     }
 
     [Fact]
@@ -243,6 +252,13 @@ public class DashboardTests : GameTest
         // the free rescue took the truck back to Berlin
         Assert.Equal(Obj("Areas/SpawnPoints/Berlin/TruckSpawn").transform.position, Truck.transform.position);
         Assert.Equal(5000, Prefs.Money);
+
+        // In miles per hour the label reads past 199 too.
+        RCC_Settings.Instance.units = RCC_Settings.Units.MPH;
+        Restart();
+        Speed(330);
+        Host.Run(0.2f);
+        Assert.Equal("204", TextOf(D + "RPM/Speed"));
     }
 
     [Fact]

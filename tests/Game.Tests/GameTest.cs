@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", save);
         Host.Reset();
+        RCC_Settings.instance = new RCC_Settings();
         UnityEngine.Random.InitState(7);
         Scenes.Register();
     }

@@ -98,6 +98,11 @@ public class SettingsTests : GameTest
         Host.Frame();
         Assert.False(Prefs.ColorGrading || Prefs.Bloom);
         Assert.Null(Camera.main.GetComponent<PostProcessingBehaviour>());
+
+        // A camera that already carries the component gets the effects on it.
+        Camera.main.gameObject.AddComponent<PostProcessingBehaviour>();
+        Click("BloomOn");
+        Assert.True(Profile.bloom.enabled);
     }
 
     [Fact]

@@ -130,6 +130,16 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void ARouteThatCannotBeBuiltStillLetsTheBlackTransitionFade()
+    {
+        TakeJob(true);
+        ((GameObject)Resources.Load("Navigation")).transform.Find("City/PragueEnter").name = "Missing";
+        StartGame();
+        Host.Run(5);
+        Assert.Null(Obj("UI/Transition"));
+    }
+
+    [Fact]
     public void ActiveJobWithTheTruckOnTheTrailerSpotMovesTheTruckToTheDepotAndShowsNoArrow()
     {
         TakeJob(false);

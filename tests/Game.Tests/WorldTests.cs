@@ -103,6 +103,14 @@ public class WorldTests : GameTest
         Host.Run(0.5f);
         Assert.False(lorry.turnLeftLight.activeSelf || Active(trailer, "Lights/Signal/SignalLeft"));
 
+        // Enabled a third time, it draws a new trailer whose signal blinks with the indicator.
+        for (int i = 0; i < 2; i++) { lorry.gameObject.SetActive(false); lorry.gameObject.SetActive(true); }
+        Host.Frame();
+        Assert.NotSame(trailer, trailer = lorry.trailer.transform);
+        ai.OnTurnLeft(true);
+        Assert.Contains(true, Enumerable.Range(0, 4).Select(_ => { Host.Run(0.2f); return Active(trailer, "Lights/Signal/SignalLeft"); }).ToArray());
+        ai.OnTurnLeft(false);
+
         // A hard hit on props crashes the near truck; the far car hitting the world does not crash.
         ai.enabled = true;
         Truck.transform.position = t.position + new Vector3(-10, 0, 0);
@@ -191,6 +199,7 @@ public class WorldTests : GameTest
     public void TerrainSurfaceReadsTheActiveTerrainsAlphamapAtAWorldPosition()
     {
         Assert.Null(TerrainSurface.GetTextureMix(Vector3.zero)); // no terrain
+        Assert.Equal(0, TerrainSurface.GetMainTexture(Vector3.zero));
         var data = new TerrainData { size = new Vector3(1000, 100, 1000), alphamapResolution = 4 };
         var map = new float[4, 4, 3];
         map[3, 1, 2] = 0.7f; map[3, 1, 0] = 0.3f; // cell x 1, z 3
