@@ -331,6 +331,10 @@ public class JobFunctions : MonoBehaviour {
 		Camera.main.GetComponent<VehicleCameraController> ().mouseOrbit.SetTrailer ();
 		GameObject.Find ("UI/DashBoard").GetComponent<RCC_DashboardInputs> ().SetLabels ();
 		Resources.UnloadUnusedAssets ();
+		// The sources TimeStop muted play again.
+		foreach (AudioSource audio in FindObjectsOfType (typeof(AudioSource)) as AudioSource[]) {
+			audio.mute = false;
+		}
 
 		gameObject.SetActive (false);
 	}

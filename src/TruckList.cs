@@ -235,6 +235,7 @@ public class TruckList : MonoBehaviour {
 		transform.Find("Detail/Panel").transform.Find("Lvl").gameObject.SetActive(false);
 		transform.Find("Detail/Panel/Hp/Value").GetComponent<Text>().text = t.Hp.ToString();
 		transform.Find("Detail/Panel/BuyButton").GetComponent<Button>().onClick.RemoveAllListeners();
+		transform.Find("Detail/Panel/DriveButton").GetComponent<Button>().onClick.RemoveAllListeners();
 		if (Prefs.Level < t.Level) {
 			transform.Find("Detail/Panel/Lvl").gameObject.SetActive(true);
 			transform.Find("Detail/Panel/Lvl/Text").GetComponent<Text>().text = "Lvl " + t.Level;

@@ -210,7 +210,7 @@ public class DeliveryTests : GameTest
 
         Tap("UI/JobDone/Panel/Continue");
         Host.Frame();
-        Assert.True(Trailer == null && !On("UI/JobDone") && Time.timeScale == 1);
+        Assert.True(Trailer == null && !On("UI/JobDone") && Time.timeScale == 1 && !Get<AudioSource>("Assets/Weather").mute);
     }
 
     [Fact]
