@@ -32,7 +32,6 @@ public class JobList : MonoBehaviour
 		{
 			yield return 0;
 		}
-		yield break;
 	}
 	/// <summary>
 	/// Counts the refresh block down from 3, one real second per step, by restarting itself. At 0
@@ -53,7 +52,6 @@ public class JobList : MonoBehaviour
 		{
 			base.StartCoroutine(this.SetBlock());
 		}
-		yield break;
 	}
 	/// <summary>
 	/// Maps a city name to its display label. Any other name yields an empty string, so a label
@@ -139,69 +137,65 @@ public class JobList : MonoBehaviour
 			jobs[remaining] = job;
 		}
 		int jobID = 1;
-		foreach (SetCity.Job job2 in jobs)
+		foreach (SetCity.Job cityJob in jobs)
 		{
-			TruckList.Truck truck2 = this.trailers[truckIndexes[jobID]];
+			TruckList.Truck trailer = this.trailers[truckIndexes[jobID]];
 			// Base pay is 8 to 12.1 per km, raised by the trailer level / 50. For example 200 km
 			// at 10 is 2000, and a level-25 trailer adds 50% for 3000.
-			float reward = (float)job2.Km * UnityEngine.Random.Range(8f, 12.1f);
-			reward += reward * ((float)truck2.Level / 50f);
-			Debug.Log(job2.City.ToString());
+			float reward = cityJob.Km * UnityEngine.Random.Range(8f, 12.1f);
+			reward += reward * (trailer.Level / 50f);
+			Debug.Log(cityJob.City.ToString());
 			this.jobs.Add(new JobList.Job
 			{
-				To = job2.City.ToString(),
+				To = cityJob.City.ToString(),
 				From = currentCity,
 				JobID = jobID,
-				Km = job2.Km,
-				RequiredLevel = truck2.Level,
+				Km = cityJob.Km,
+				RequiredLevel = trailer.Level,
 				Reward = reward,
-				Name = truck2.Name,
-				TrailerSprite = truck2.Image
+				Name = trailer.Name,
+				TrailerSprite = trailer.Image
 			});
 			jobID++;
 		}
-		using (List<JobList.Job>.Enumerator enumerator2 = this.jobs.GetEnumerator())
+		foreach (JobList.Job job in this.jobs)
 		{
-			while (enumerator2.MoveNext())
+			// A foreach variable is new on each pass, so each row's click delegate captures its
+			// own job.
+			GameObject row = UnityEngine.Object.Instantiate<GameObject>(this.sampleJob, base.transform.Find("Jobs/ScrollView/Viewport/Content"));
+			row.SetActive(true);
+			row.name = "Job" + job.JobID;
+			row.GetComponent<RectTransform>().anchoredPosition = new Vector2(25f, posY);
+			row.transform.Find("Header/Text").GetComponent<Text>().text = "到 " + this.MY(job.To);
+			row.transform.Find("Reward/Value").GetComponent<Text>().text = TsTools.MoneyStr(job.Reward);
+			row.transform.Find("Distance/Value").GetComponent<Text>().text = job.Km + " 千米";
+			row.transform.Find("Load/Value").GetComponent<Text>().text = job.Load;
+			row.transform.Find("Rating").GetComponent<Text>().text = TsTools.MoneyStr(job.Reward / job.Km, true) + " / 千米";
+			if (level >= job.RequiredLevel)
 			{
-				// job3 is declared inside the loop body, so each row's click delegate captures its
-				// own job.
-				JobList.Job job3 = enumerator2.Current;
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.sampleJob, base.transform.Find("Jobs/ScrollView/Viewport/Content"));
-				gameObject.SetActive(true);
-				gameObject.name = "Job" + job3.JobID;
-				gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(25f, (float)posY);
-				gameObject.transform.Find("Header/Text").GetComponent<Text>().text = "到 " + this.MY(job3.To);
-				gameObject.transform.Find("Reward/Value").GetComponent<Text>().text = TsTools.MoneyStr(job3.Reward, null);
-				gameObject.transform.Find("Distance/Value").GetComponent<Text>().text = job3.Km + " 千米";
-				gameObject.transform.Find("Load/Value").GetComponent<Text>().text = job3.Load;
-				gameObject.transform.Find("Rating").GetComponent<Text>().text = TsTools.MoneyStr(job3.Reward / (float)job3.Km, new bool?(true)) + " / 千米";
-				if (level >= job3.RequiredLevel)
-				{
-					gameObject.transform.Find("Lvl").gameObject.SetActive(false);
-				}
-				else
-				{
-					gameObject.transform.Find("Lvl/Text").GetComponent<Text>().text = "Lvl " + job3.RequiredLevel;
-				}
-				if (level >= job3.RequiredLevel && Prefs.GetTruckBought(job3.Name))
-				{
-					gameObject.transform.Find("IsOk/Ok").gameObject.SetActive(true);
-					gameObject.transform.Find("IsOk/NotOk").gameObject.SetActive(false);
-				}
-				gameObject.transform.Find("Trailer").GetComponent<Image>().sprite = job3.TrailerSprite;
-				gameObject.GetComponent<Button>().onClick.RemoveAllListeners();
-				gameObject.GetComponent<Button>().onClick.AddListener(delegate()
-				{
-					this.ShowJob(job3.JobID, false);
-				});
-				count++;
-				// Rows sit 168 apart from y = -175, and the content height allows 170 per row. For
-				// example 5 rows give a height of 850.
-				posY += -168;
+				row.transform.Find("Lvl").gameObject.SetActive(false);
 			}
+			else
+			{
+				row.transform.Find("Lvl/Text").GetComponent<Text>().text = "Lvl " + job.RequiredLevel;
+			}
+			if (level >= job.RequiredLevel && Prefs.GetTruckBought(job.Name))
+			{
+				row.transform.Find("IsOk/Ok").gameObject.SetActive(true);
+				row.transform.Find("IsOk/NotOk").gameObject.SetActive(false);
+			}
+			row.transform.Find("Trailer").GetComponent<Image>().sprite = job.TrailerSprite;
+			row.GetComponent<Button>().onClick.RemoveAllListeners();
+			row.GetComponent<Button>().onClick.AddListener(delegate()
+			{
+				this.ShowJob(job.JobID, false);
+			});
+			count++;
+			// Rows sit 168 apart from y = -175, and the content height allows 170 per row. For
+			// example 5 rows give a height of 850.
+			posY += -168;
 		}
-		base.transform.Find("Jobs/ScrollView/Viewport/Content").GetComponent<RectTransform>().sizeDelta = new Vector2(1f, (float)((count - 1) * 170));
+		base.transform.Find("Jobs/ScrollView/Viewport/Content").GetComponent<RectTransform>().sizeDelta = new Vector2(1f, (count - 1) * 170);
 		this.CancelSelection();
 		// The countdown block is skipped on the first refresh and shown on every later one.
 		if (this.refreshedTime != 0)
@@ -224,10 +218,9 @@ public class JobList : MonoBehaviour
 			return;
 		}
 		this.canRefresh = false;
-		foreach (object obj in base.transform.Find("Jobs/ScrollView/Viewport/Content"))
+		foreach (Transform row in base.transform.Find("Jobs/ScrollView/Viewport/Content"))
 		{
-			Transform transform = (Transform)obj;
-			UnityEngine.Object.Destroy(transform.gameObject);
+			UnityEngine.Object.Destroy(row.gameObject);
 		}
 		// Trailers are reloaded from the garage before every rebuild.
 		this.trailers = base.transform.parent.Find("Garage/Garage").GetComponent<TruckList>().Trailers;
@@ -253,29 +246,26 @@ public class JobList : MonoBehaviour
 		JobList.Job jobByID = this.GetJobByID(JobID);
 		string to = jobByID.To;
 		string from = jobByID.From;
-		foreach (object obj in base.transform.Find("Jobs/ScrollView/Viewport/Content").transform)
+		foreach (Transform row in base.transform.Find("Jobs/ScrollView/Viewport/Content").transform)
 		{
-			Transform transform = (Transform)obj;
-			transform.GetComponent<Image>().enabled = false;
+			row.GetComponent<Image>().enabled = false;
 		}
 		base.transform.Find("Jobs/ScrollView/Viewport/Content/Job" + JobID).GetComponent<Image>().enabled = true;
-		foreach (object obj2 in GameObject.Find("Assets/MenuNavigation/Navs").transform)
+		foreach (Transform route in GameObject.Find("Assets/MenuNavigation/Navs").transform)
 		{
-			Transform transform2 = (Transform)obj2;
-			if (transform2.name.Contains(to) && transform2.name.Contains(from))
+			if (route.name.Contains(to) && route.name.Contains(from))
 			{
-				transform2.gameObject.SetActive(true);
+				route.gameObject.SetActive(true);
 			}
 			else
 			{
-				transform2.gameObject.SetActive(false);
+				route.gameObject.SetActive(false);
 			}
 		}
-		foreach (object obj3 in GameObject.Find("Assets/MenuNavigation/Canvas/Pins").transform)
+		foreach (Transform pin in GameObject.Find("Assets/MenuNavigation/Canvas/Pins").transform)
 		{
-			Transform transform3 = (Transform)obj3;
-			transform3.Find("To").gameObject.SetActive(false);
-			transform3.Find("Image").gameObject.SetActive(true);
+			pin.Find("To").gameObject.SetActive(false);
+			pin.Find("Image").gameObject.SetActive(true);
 		}
 		Debug.Log(to);
 		GameObject.Find("Assets/MenuNavigation/Canvas/Pins/" + to + "/To").gameObject.SetActive(true);
@@ -293,21 +283,18 @@ public class JobList : MonoBehaviour
 	{
 		base.transform.Find("Jobs/GetJob/Button").GetComponent<Button>().interactable = false;
 		base.transform.Find("Jobs/GetJob/Button").GetComponent<Button>().onClick.RemoveAllListeners();
-		foreach (object obj in GameObject.Find("Assets/MenuNavigation/Navs").transform)
+		foreach (Transform route in GameObject.Find("Assets/MenuNavigation/Navs").transform)
 		{
-			Transform transform = (Transform)obj;
-			transform.gameObject.SetActive(false);
+			route.gameObject.SetActive(false);
 		}
-		foreach (object obj2 in GameObject.Find("Assets/MenuNavigation/Canvas/Pins").transform)
+		foreach (Transform pin in GameObject.Find("Assets/MenuNavigation/Canvas/Pins").transform)
 		{
-			Transform transform2 = (Transform)obj2;
-			transform2.Find("To").gameObject.SetActive(false);
-			transform2.Find("Image").gameObject.SetActive(true);
+			pin.Find("To").gameObject.SetActive(false);
+			pin.Find("Image").gameObject.SetActive(true);
 		}
-		foreach (object obj3 in base.transform.Find("Jobs/ScrollView/Viewport/Content"))
+		foreach (Transform row in base.transform.Find("Jobs/ScrollView/Viewport/Content"))
 		{
-			Transform transform3 = (Transform)obj3;
-			transform3.GetComponent<Image>().enabled = false;
+			row.GetComponent<Image>().enabled = false;
 		}
 	}
 	/// <summary>
@@ -352,34 +339,17 @@ public class JobList : MonoBehaviour
 			this.SetCurrentJobMenu();
 			// The city's job board object stays hidden while a job is active. CancelJob shows it
 			// again.
-			GameObject.Find("Map").transform.Find(string.Concat(new string[]
-			{
-				"Cities/",
-				Prefs.CurrentCity,
-				"/",
-				Prefs.CurrentCity,
-				"Repair/Jobs"
-			})).gameObject.SetActive(false);
+			GameObject.Find("Map").transform.Find("Cities/" + Prefs.CurrentCity + "/" + Prefs.CurrentCity + "Repair/Jobs").gameObject.SetActive(false);
 		}
 		else
 		{
 			if (!hasLevel && !truckBought)
 			{
-				base.transform.Find("Jobs/Warn/NotOk/Text").GetComponent<Text>().text = string.Concat(new object[]
-				{
-					"你需要等级 ",
-					jobByID.RequiredLevel,
-					" 和一辆适合这项工作的拖车\r\n\r\n <color=green>你可以免费观看一次解锁拖车的广告</color>"
-				});
+				base.transform.Find("Jobs/Warn/NotOk/Text").GetComponent<Text>().text = "你需要等级 " + jobByID.RequiredLevel + " 和一辆适合这项工作的拖车\r\n\r\n <color=green>你可以免费观看一次解锁拖车的广告</color>";
 			}
 			else if (!hasLevel)
 			{
-				base.transform.Find("Jobs/Warn/NotOk/Text").GetComponent<Text>().text = string.Concat(new object[]
-				{
-					"你需要等级 ",
-					jobByID.RequiredLevel,
-					" 为了得到这份工作 \r\n\r\n <color=green>你可以免费观看一次解锁拖车的广告</color>"
-				});
+				base.transform.Find("Jobs/Warn/NotOk/Text").GetComponent<Text>().text = "你需要等级 " + jobByID.RequiredLevel + " 为了得到这份工作 \r\n\r\n <color=green>你可以免费观看一次解锁拖车的广告</color>";
 			}
 			else if (!truckBought)
 			{
@@ -404,7 +374,7 @@ public class JobList : MonoBehaviour
 		Prefs.Job.JobID = 0;
 		UnityEngine.Object.Destroy(GameObject.FindWithTag("Trailer"));
 		Prefs.Money -= Prefs.Job.Reward / 5f;
-		base.transform.Find("Panel/Profile/Panel/Balance").GetComponent<Text>().text = TsTools.MoneyStr(Prefs.Money, null);
+		base.transform.Find("Panel/Profile/Panel/Balance").GetComponent<Text>().text = TsTools.MoneyStr(Prefs.Money);
 		Prefs.IsTrailerContacted = false;
 		GameObject.Find("UI/DashBoard").GetComponent<RCC_DashboardInputs>().SetLabels();
 		if (GameObject.Find("Truck/Arrow"))
@@ -419,14 +389,7 @@ public class JobList : MonoBehaviour
 		Camera.main.GetComponent<Init>().FinishJob();
 		if (Prefs.CurrentCity != string.Empty)
 		{
-			GameObject.Find("Map").transform.Find(string.Concat(new string[]
-			{
-				"Cities/",
-				Prefs.CurrentCity,
-				"/",
-				Prefs.CurrentCity,
-				"Repair/Jobs"
-			})).gameObject.SetActive(true);
+			GameObject.Find("Map").transform.Find("Cities/" + Prefs.CurrentCity + "/" + Prefs.CurrentCity + "Repair/Jobs").gameObject.SetActive(true);
 		}
 		Resources.UnloadUnusedAssets();
 	}
@@ -474,12 +437,11 @@ public class JobList : MonoBehaviour
 		this.orbitNav.distance = 70f;
 		this.orbitNav.m_orbitX = 1039f;
 		this.orbitNav.m_orbitY = -1065f;
-		foreach (object obj in GameObject.Find("Assets/MenuNavigation/Canvas/Pins").transform)
+		foreach (Transform pin in GameObject.Find("Assets/MenuNavigation/Canvas/Pins").transform)
 		{
-			Transform transform = (Transform)obj;
-			transform.Find("To").gameObject.SetActive(false);
-			transform.Find("Image").gameObject.SetActive(true);
-			transform.Find("Image").GetComponent<Image>().color = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
+			pin.Find("To").gameObject.SetActive(false);
+			pin.Find("Image").gameObject.SetActive(true);
+			pin.Find("Image").GetComponent<Image>().color = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
 		}
 		if (Prefs.CurrentCity != string.Empty)
 		{
@@ -492,10 +454,9 @@ public class JobList : MonoBehaviour
 			base.transform.Find("Panel/CurrentJob/Perc").GetComponent<Slider>().value = 0f;
 			base.transform.Find("Panel/CurrentJob/Perc/Fill Area/Fill/Km").gameObject.SetActive(false);
 			GameObject.Find("Assets/MenuNavigation").transform.Find("Tractor").gameObject.SetActive(false);
-			foreach (object obj2 in GameObject.Find("Assets/MenuNavigation/Navs").transform)
+			foreach (Transform route in GameObject.Find("Assets/MenuNavigation/Navs").transform)
 			{
-				Transform transform2 = (Transform)obj2;
-				transform2.gameObject.SetActive(false);
+				route.gameObject.SetActive(false);
 			}
 			GameObject.Find("UI/DashBoard/BottomBg/CurrentJob").GetComponent<Text>().text = string.Empty;
 			if (Prefs.CurrentCity != string.Empty)
@@ -513,35 +474,34 @@ public class JobList : MonoBehaviour
 			string from = Prefs.Job.From;
 			CurvySpline curvySpline = null;
 			this.isDirectionCorrect = false;
-			foreach (object obj3 in GameObject.Find("Assets/MenuNavigation/Navs").transform)
+			foreach (Transform route in GameObject.Find("Assets/MenuNavigation/Navs").transform)
 			{
-				Transform transform3 = (Transform)obj3;
-				if (transform3.name.Contains(to) && transform3.name.Contains(from))
+				if (route.name.Contains(to) && route.name.Contains(from))
 				{
-					transform3.gameObject.SetActive(true);
-					curvySpline = transform3.GetComponent<CurvySpline>();
+					route.gameObject.SetActive(true);
+					curvySpline = route.GetComponent<CurvySpline>();
 					// A route whose name starts with the origin city runs forward along its
 					// spline. Otherwise the tractor faces backward. If several routes match, the
 					// last one wins.
-					if (transform3.name.StartsWith(from))
+					if (route.name.StartsWith(from))
 					{
 						this.isDirectionCorrect = true;
 					}
 				}
 				else
 				{
-					transform3.gameObject.SetActive(false);
+					route.gameObject.SetActive(false);
 				}
 			}
 			GameObject.Find("Assets/MenuNavigation/Canvas/Pins/" + to + "/To").gameObject.SetActive(true);
 			GameObject.Find("Assets/MenuNavigation/Canvas/Pins/" + to + "/Image").gameObject.SetActive(false);
 			this.sc.Spline = curvySpline;
-			Transform transform4 = GameObject.Find("Assets/MenuNavigation/Canvas/Pins/" + to).transform;
-			Transform transform5 = GameObject.Find("Assets/MenuNavigation/Canvas/Pins/" + from).transform;
+			Transform toPin = GameObject.Find("Assets/MenuNavigation/Canvas/Pins/" + to).transform;
+			Transform fromPin = GameObject.Find("Assets/MenuNavigation/Canvas/Pins/" + from).transform;
 			// Centres the map on the midpoint of the two pins. For example pin x values of 18000
 			// and 20000 give 19000 - 17000 = 2000.
-			this.orbitNav.m_orbitX = (transform4.position.x + transform5.position.x) / 2f - 17000f;
-			this.orbitNav.m_orbitY = (transform4.position.z + transform5.position.z) / 2f + -332f;
+			this.orbitNav.m_orbitX = (toPin.position.x + fromPin.position.x) / 2f - 17000f;
+			this.orbitNav.m_orbitY = (toPin.position.z + fromPin.position.z) / 2f + -332f;
 			this.orbitNav.distance = 50f;
 			if (!this.isDirectionCorrect)
 			{
@@ -552,7 +512,7 @@ public class JobList : MonoBehaviour
 				this.sc.OrientationAxis = OrientationAxisEnum.Forward;
 			}
 			Init init = Camera.main.GetComponent<Init>();
-			float km = (float)Prefs.Job.Km;
+			float km = Prefs.Job.Km;
 			float navYuzde = init._navYuzde;
 			// navYuzde is read as a percentage. For example 300 km at 40 leaves floor(300 - 120) =
 			// 180 km.
@@ -570,7 +530,7 @@ public class JobList : MonoBehaviour
 			}
 			// Turns progress into a spline position from the origin end. At 40%, forward gives |0
 			// - 0.4| = 0.4 and backward gives 1 - 0.4 = 0.6.
-			this.pos = (float)(this.isDirectionCorrect ? 0 : 1) - navYuzde / 100f;
+			this.pos = (this.isDirectionCorrect ? 0 : 1) - navYuzde / 100f;
 			if (this.pos < 0f)
 			{
 				this.pos *= -1f;
@@ -586,13 +546,13 @@ public class JobList : MonoBehaviour
 				}
 			}
 			base.transform.Find("Panel/CurrentJob/Path").GetComponent<Text>().text = this.MY(Prefs.Job.From) + " 到 " + this.MY(Prefs.Job.To);
-			base.transform.Find("Panel/CurrentJob/Reward/Value").GetComponent<Text>().text = TsTools.MoneyStr(Prefs.Job.Reward, null);
+			base.transform.Find("Panel/CurrentJob/Reward/Value").GetComponent<Text>().text = TsTools.MoneyStr(Prefs.Job.Reward);
 			base.transform.Find("Panel/CurrentJob/Km/Value").GetComponent<Text>().text = Prefs.Job.Km + " 千米";
 			base.transform.Find("Panel/CurrentJob/CargoDamage/Value").GetComponent<Text>().text = "% " + (100f - Mathf.Floor(Prefs.TrailerDamage * 100f));
 			// The per-km value is truncated to a whole number by the int cast.
-			base.transform.Find("Panel/CurrentJob/KMP/Value").GetComponent<Text>().text = "$ " + (int)(Prefs.Job.Reward / (float)Prefs.Job.Km);
-			base.transform.Find("Panel/CurrentJob/Warn/Sure/Text").GetComponent<Text>().text = "你想取消工作吗 \r\n处以罚款 " + TsTools.MoneyStr(Prefs.Job.Reward / 5f, null) + "?";
-			GameObject.Find("UI/DashBoard/BottomBg/CurrentJob").GetComponent<Text>().text = "到: " + this.MY(Prefs.Job.To) + ", " + TsTools.MoneyStr(Prefs.Job.Reward, null);
+			base.transform.Find("Panel/CurrentJob/KMP/Value").GetComponent<Text>().text = "$ " + (int)(Prefs.Job.Reward / Prefs.Job.Km);
+			base.transform.Find("Panel/CurrentJob/Warn/Sure/Text").GetComponent<Text>().text = "你想取消工作吗 \r\n处以罚款 " + TsTools.MoneyStr(Prefs.Job.Reward / 5f) + "?";
+			GameObject.Find("UI/DashBoard/BottomBg/CurrentJob").GetComponent<Text>().text = "到: " + this.MY(Prefs.Job.To) + ", " + TsTools.MoneyStr(Prefs.Job.Reward);
 		}
 	}
 	/// <summary>
@@ -643,7 +603,6 @@ public class JobList : MonoBehaviour
 	private bool isDirectionCorrect;
 	private bool _update;
 	private Vector3 newTracPos = default(Vector3);
-	private static Dictionary<string, int> ev;
 	[Serializable]
 	public class Job
 	{
