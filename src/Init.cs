@@ -439,7 +439,7 @@ public class Init : MonoBehaviour
             }
         }
 
-        GameObject.Find("UI/DashBoard/BottomBg/CurrentJob").GetComponent<Text>().text = "到: " + MY(Prefs.Job.To) + ", " + TsTools.MoneyStr(Prefs.Job.Reward);
+        GameObject.Find("UI/DashBoard/BottomBg/CurrentJob").GetComponent<Text>().text = "到: " + DisplayName(Prefs.Job.To) + ", " + TsTools.MoneyStr(Prefs.Job.Reward);
 
         if (!Prefs.IsTrailerContacted)
         {
@@ -544,7 +544,7 @@ public class Init : MonoBehaviour
         }
     }
 
-    public string MY(string str)
+    public string DisplayName(string str)
     {
         switch (str)
         {

@@ -57,7 +57,7 @@ public class JobList : MonoBehaviour
 	/// Maps a city name to its display label. Any other name yields an empty string, so a label
 	/// built from it shows only its fixed text.
 	/// </summary>
-	public string MY(string str)
+	public string DisplayName(string str)
 	{
 		switch (str)
 		{
@@ -166,7 +166,7 @@ public class JobList : MonoBehaviour
 			row.SetActive(true);
 			row.name = "Job" + job.JobID;
 			row.GetComponent<RectTransform>().anchoredPosition = new Vector2(25f, posY);
-			row.transform.Find("Header/Text").GetComponent<Text>().text = "到 " + this.MY(job.To);
+			row.transform.Find("Header/Text").GetComponent<Text>().text = "到 " + this.DisplayName(job.To);
 			row.transform.Find("Reward/Value").GetComponent<Text>().text = TsTools.MoneyStr(job.Reward);
 			row.transform.Find("Distance/Value").GetComponent<Text>().text = job.Km + " 千米";
 			row.transform.Find("Load/Value").GetComponent<Text>().text = job.Load;
@@ -545,14 +545,14 @@ public class JobList : MonoBehaviour
 					base.transform.Find("Panel/CurrentJob/Trailer").GetComponent<Image>().sprite = truck.Image;
 				}
 			}
-			base.transform.Find("Panel/CurrentJob/Path").GetComponent<Text>().text = this.MY(Prefs.Job.From) + " 到 " + this.MY(Prefs.Job.To);
+			base.transform.Find("Panel/CurrentJob/Path").GetComponent<Text>().text = this.DisplayName(Prefs.Job.From) + " 到 " + this.DisplayName(Prefs.Job.To);
 			base.transform.Find("Panel/CurrentJob/Reward/Value").GetComponent<Text>().text = TsTools.MoneyStr(Prefs.Job.Reward);
 			base.transform.Find("Panel/CurrentJob/Km/Value").GetComponent<Text>().text = Prefs.Job.Km + " 千米";
 			base.transform.Find("Panel/CurrentJob/CargoDamage/Value").GetComponent<Text>().text = "% " + (100f - Mathf.Floor(Prefs.TrailerDamage * 100f));
 			// The per-km value is truncated to a whole number by the int cast.
 			base.transform.Find("Panel/CurrentJob/KMP/Value").GetComponent<Text>().text = "$ " + (int)(Prefs.Job.Reward / Prefs.Job.Km);
 			base.transform.Find("Panel/CurrentJob/Warn/Sure/Text").GetComponent<Text>().text = "你想取消工作吗 \r\n处以罚款 " + TsTools.MoneyStr(Prefs.Job.Reward / 5f) + "?";
-			GameObject.Find("UI/DashBoard/BottomBg/CurrentJob").GetComponent<Text>().text = "到: " + this.MY(Prefs.Job.To) + ", " + TsTools.MoneyStr(Prefs.Job.Reward);
+			GameObject.Find("UI/DashBoard/BottomBg/CurrentJob").GetComponent<Text>().text = "到: " + this.DisplayName(Prefs.Job.To) + ", " + TsTools.MoneyStr(Prefs.Job.Reward);
 		}
 	}
 	/// <summary>

@@ -26,7 +26,7 @@ public class TruckList : MonoBehaviour {
     /// Maps a truck or trailer key to the label shown in the trailer header. Any unlisted key
     /// returns an empty string.
     /// </summary>
-    public string MY(string str){
+    public string DisplayName(string str){
 		string ss = string.Empty;
 
 		switch(str){
@@ -185,7 +185,7 @@ public class TruckList : MonoBehaviour {
 			// match Truck.Name.
 			trailerObj.name = t.Name;
 			trailerObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(25, posY);
-			trailerObj.transform.Find("Header/Text").GetComponent<Text>().text = MY(t.Name);
+			trailerObj.transform.Find("Header/Text").GetComponent<Text>().text = DisplayName(t.Name);
 			trailerObj.transform.Find("Truck").GetComponent<Image>().sprite = t.Image;
 			trailerObj.GetComponent<Button>().onClick.RemoveAllListeners();
 			

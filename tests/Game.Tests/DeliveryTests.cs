@@ -22,7 +22,7 @@ public class DeliveryTests : GameTest
         Host.Frame(0.05f);
         Tap("UI/Pause");
         Host.Frame();
-        var to = "到 " + Get<JobList>("UI/Menu/Navigation").MY("Bremen");
+        var to = "到 " + Get<JobList>("UI/Menu/Navigation").DisplayName("Bremen");
         Obj(Nav + "Jobs/ScrollView/Viewport/Content").transform.Cast<Transform>()
             .First(r => r.Find("Header/Text").GetComponent<Text>().text == to).GetComponent<Button>().onClick.Invoke();
         Tap(Nav + "Jobs/GetJob/Button");

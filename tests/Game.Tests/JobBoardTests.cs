@@ -25,7 +25,7 @@ public class JobBoardTests : GameTest
     static Transform Select(string to)
     {
         OpenBoard();
-        var row = Rows().First(r => Of(r, "Header/Text") == "到 " + Board.MY(to));
+        var row = Rows().First(r => Of(r, "Header/Text") == "到 " + Board.DisplayName(to));
         row.GetComponent<Button>().onClick.Invoke();
         return row;
     }
@@ -50,7 +50,7 @@ public class JobBoardTests : GameTest
         Assert.False(On(Nav + "Jobs/GoToCity"));
         var rows = Rows();
         Assert.Equal(new[] { "Job1", "Job2", "Job3" }, rows.Select(r => r.name));
-        foreach (var (row, to) in rows.Select(r => (r, Scenes.Destinations(Custom.Cities.Berlin).Single(c => Of(r, "Header/Text") == "到 " + Board.MY(c.ToString())))))
+        foreach (var (row, to) in rows.Select(r => (r, Scenes.Destinations(Custom.Cities.Berlin).Single(c => Of(r, "Header/Text") == "到 " + Board.DisplayName(c.ToString())))))
         {
             int km = Scenes.Km(Custom.Cities.Berlin, to);
             Assert.Equal(km + " 千米", Of(row, "Distance/Value"));
