@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -8,7 +7,7 @@ public class DeliverArea : MonoBehaviour
     private void OnTriggerEnter(Collider collider)
     {
         // Only colliders parented under a Player-tagged object on an RCC car count.
-        if (!(collider.transform.parent.tag == "Player") || !(collider.transform.GetComponentInParent<RCC_CarControllerV3>() != null))
+        if (collider.transform.parent.tag != "Player" || collider.transform.GetComponentInParent<RCC_CarControllerV3>() == null)
             return;
 
         GameObject.Find("Truck").transform.Find("Arrow").gameObject.SetActive(false);
@@ -21,13 +20,13 @@ public class DeliverArea : MonoBehaviour
             GameObject.Find("UI").transform.Find("Autopark").GetComponent<Animation>().Play();
             // Clearing first stops repeated entries stacking several AutoPark calls on one click.
             GameObject.Find("UI").transform.Find("Autopark/Bg/Button").GetComponent<Button>().onClick.RemoveAllListeners();
-            GameObject.Find("UI").transform.Find("Autopark/Bg/Button").GetComponent<Button>().onClick.AddListener((UnityAction) (() => GameObject.Find("UI").transform.Find("JobDone").GetComponent<JobFunctions>().AutoPark(true)));
+            GameObject.Find("UI").transform.Find("Autopark/Bg/Button").GetComponent<Button>().onClick.AddListener(() => GameObject.Find("UI").transform.Find("JobDone").GetComponent<JobFunctions>().AutoPark(true));
         }
     }
 
     private void OnTriggerExit(Collider collider)
     {
-        if (!(collider.transform.parent.tag == "Player") || !(collider.transform.GetComponentInParent<RCC_CarControllerV3>() != null))
+        if (collider.transform.parent.tag != "Player" || collider.transform.GetComponentInParent<RCC_CarControllerV3>() == null)
             return;
         // Leaving the pickup without the trailer aims the arrow at the Trailer-tagged object,
         // riding on Chassis/Head.

@@ -26,7 +26,7 @@ public class JobFunctions : MonoBehaviour {
 	public void AutoPark (bool isAutoPark) {
 		#region FINISH JOB
 		ring = transform.Find ("Panel/Top/Logo/Ring").GetComponent<Image> ();
-		ring.fillAmount = (float)Prefs.Xp / (float)Prefs.XpToLevelUp;
+		ring.fillAmount = (float)Prefs.Xp / Prefs.XpToLevelUp;
 		Camera.main.GetComponent<Init> ().FinishJob ();
 		Destroy (GameObject.Find ("Areas/DeliverAreas/" + Prefs.Job.To + "/ParkSpot(Clone)").gameObject);
 		Prefs.IsTrailerContacted = false;
@@ -283,7 +283,7 @@ public class JobFunctions : MonoBehaviour {
 	/// </summary>
 	public IEnumerator TimeStop () {
 		yield return new WaitForSeconds (0.35f);
-		var audios = FindObjectsOfType (typeof(AudioSource)) as AudioSource[];
+		var audios = FindObjectsOfType<AudioSource> ();
 		foreach (AudioSource audio in audios) {
 			audio.mute = true;
 		}
@@ -332,7 +332,7 @@ public class JobFunctions : MonoBehaviour {
 		GameObject.Find ("UI/DashBoard").GetComponent<RCC_DashboardInputs> ().SetLabels ();
 		Resources.UnloadUnusedAssets ();
 		// The sources TimeStop muted play again.
-		foreach (AudioSource audio in FindObjectsOfType (typeof(AudioSource)) as AudioSource[]) {
+		foreach (AudioSource audio in FindObjectsOfType<AudioSource> ()) {
 			audio.mute = false;
 		}
 

@@ -236,7 +236,7 @@ public class RCC_DashboardInputs : MonoBehaviour {
         #endregion
 
         #region // region 연비 
-        FuelGuage.fillAmount -= (float)totalConsumption;
+        FuelGuage.fillAmount -= totalConsumption;
         // Reset so each batch of consumption is subtracted only once.
         totalConsumption = 0;
         // Each flag holds for one episode: a refill above its threshold clears it.

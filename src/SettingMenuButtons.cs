@@ -55,14 +55,14 @@ public class SettingMenuButtons : MonoBehaviour {
                 break;
             case "ShadowOff":
                 if(GetComponent<Toggle>().isOn) {
-                    (GameObject.Find("Assets/Sky Dome/Light") as GameObject).GetComponent<Light>().shadows = LightShadows.None;
+                    GameObject.Find("Assets/Sky Dome/Light").GetComponent<Light>().shadows = LightShadows.None;
                     Prefs.Shadows = "Off";
                 }
                     
                 break;
             case "ShadowOn":
                 if(GetComponent<Toggle>().isOn) {
-                    (GameObject.Find("Assets/Sky Dome/Light") as GameObject).GetComponent<Light>().shadows = LightShadows.Hard;
+                    GameObject.Find("Assets/Sky Dome/Light").GetComponent<Light>().shadows = LightShadows.Hard;
                     Prefs.Shadows = "On";
                 }
                 break;
@@ -97,20 +97,20 @@ public class SettingMenuButtons : MonoBehaviour {
                 break;
             case "ControllerButton":
                 if(GetComponent<Toggle>().isOn)
-                    (GameObject.Find("UI/Controls") as GameObject).GetComponent<RCC_MobileButtons>().ChangeController(0);
+                    GameObject.Find("UI/Controls").GetComponent<RCC_MobileButtons>().ChangeController(0);
                 break;
             case "ControllerSteer":
                 if(GetComponent<Toggle>().isOn)
-                    (GameObject.Find("UI/Controls") as GameObject).GetComponent<RCC_MobileButtons>().ChangeController(2);
+                    GameObject.Find("UI/Controls").GetComponent<RCC_MobileButtons>().ChangeController(2);
                 break;
             case "ControllerTilt":
                 if(GetComponent<Toggle>().isOn)
-                    (GameObject.Find("UI/Controls") as GameObject).GetComponent<RCC_MobileButtons>().ChangeController(1);
+                    GameObject.Find("UI/Controls").GetComponent<RCC_MobileButtons>().ChangeController(1);
 				break;
 			case "Sensitivity":
-                (GameObject.Find("UI/Controls") as GameObject).GetComponent<RCC_MobileButtons>().sensitivity = GetComponent<Slider>().value;
+                GameObject.Find("UI/Controls").GetComponent<RCC_MobileButtons>().sensitivity = GetComponent<Slider>().value;
                 Prefs.Sensitivity = GetComponent<Slider>().value;
-                (GameObject.Find("UI/Controls").transform.Find("SteeeringWheel/Steering Wheel") as Transform).GetComponent<SteeringWheel>().SetChanges();                
+                GameObject.Find("UI/Controls").transform.Find("SteeeringWheel/Steering Wheel").GetComponent<SteeringWheel>().SetChanges();                
 				break;
             case "GearAutomatic":
                 if(GetComponent<Toggle>().isOn) {
@@ -119,8 +119,8 @@ public class SettingMenuButtons : MonoBehaviour {
                     // scene only that one changes; with none, only the panels switch.
                     if (GameObject.FindObjectOfType<RCC_CarControllerV3>())
                         GameObject.FindObjectOfType<RCC_CarControllerV3>().automaticGear = true;
-                    (GameObject.Find("UI/Controls").transform.Find("Gear") as Transform).gameObject.SetActive(true);
-                    (GameObject.Find("UI/Controls").transform.Find("ManualGear") as Transform).gameObject.SetActive(false);
+                    GameObject.Find("UI/Controls").transform.Find("Gear").gameObject.SetActive(true);
+                    GameObject.Find("UI/Controls").transform.Find("ManualGear").gameObject.SetActive(false);
                 }
                 
              
@@ -130,12 +130,12 @@ public class SettingMenuButtons : MonoBehaviour {
                     Prefs.Gear = "Manual";
                     if (GameObject.FindObjectOfType<RCC_CarControllerV3>())
                         GameObject.FindObjectOfType<RCC_CarControllerV3>().automaticGear = false;
-                    (GameObject.Find("UI/Controls").transform.Find("Gear") as Transform).gameObject.SetActive(false);
-                    (GameObject.Find("UI/Controls").transform.Find("ManualGear") as Transform).gameObject.SetActive(true);
+                    GameObject.Find("UI/Controls").transform.Find("Gear").gameObject.SetActive(false);
+                    GameObject.Find("UI/Controls").transform.Find("ManualGear").gameObject.SetActive(true);
                 }               
 				break;            
             case "Time":                
-                (GameObject.Find("Assets/Sky Dome") as GameObject).GetComponent<TOD_Sky>().Cycle.Hour+=1;
+                GameObject.Find("Assets/Sky Dome").GetComponent<TOD_Sky>().Cycle.Hour+=1;
 				break;
         }
     }
@@ -154,28 +154,28 @@ public class SettingMenuButtons : MonoBehaviour {
             // Changes to sharedMaterial reach every renderer that uses the material, and in the
             // editor they are written into the material asset itself.
             QualitySettings.SetQualityLevel(0);
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.EnableKeyword("_SPECULARHIGHLIGHTS_OFF");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.EnableKeyword("_SPECULARHIGHLIGHTS_OFF");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",0);
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",0);
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.EnableKeyword("_SPECULARHIGHLIGHTS_OFF");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.EnableKeyword("_SPECULARHIGHLIGHTS_OFF");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",0);
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",0);
 
             // AI
             foreach(TSSimpleCar2 aiCar in FindObjectsOfType<TSSimpleCar2>()) {
                 // Trucks keep Standard at low quality, while other AI cars fall back to Legacy
                 // Diffuse.
                 if(!aiCar.IsTruck)
-                    (aiCar.transform.Find("Chassis") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Legacy Shaders/Diffuse");
+                    aiCar.transform.Find("Chassis").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Legacy Shaders/Diffuse");
                 else
-                    (aiCar.transform.Find("Chassis") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                    aiCar.transform.Find("Chassis").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
 
                 // Only the first material slot of each chassis is changed.
                 if(aiCar.hasTrailer) {
-                    (aiCar.trailer.transform.Find("Chassis") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Legacy Shaders/Diffuse");
+                    aiCar.trailer.transform.Find("Chassis").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Legacy Shaders/Diffuse");
                     if(aiCar.trailer.transform.Find("Chassis").childCount > 0) {
                         foreach(Transform subchildTrailer in aiCar.trailer.transform.Find("Chassis")) {
-                            (subchildTrailer as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Legacy Shaders/Diffuse");
+                            subchildTrailer.GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Legacy Shaders/Diffuse");
                         }
                     }   
                 }
@@ -183,12 +183,12 @@ public class SettingMenuButtons : MonoBehaviour {
 
             // AI Trucks with attached trailers
             if(GameObject.FindGameObjectWithTag("Trailer")) {
-                (GameObject.FindGameObjectWithTag("Trailer").transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Mobile/Diffuse");
+                GameObject.FindGameObjectWithTag("Trailer").transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Mobile/Diffuse");
 
                 if(GameObject.FindWithTag("Trailer").transform.Find("Chassis/Body").childCount > 0) {
                     foreach(Transform subchild in GameObject.FindWithTag("Trailer").transform.Find("Chassis/Body")) {
                         if(subchild.GetComponent<MeshRenderer>()) {
-                            (subchild as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Mobile/Diffuse");
+                            subchild.GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Mobile/Diffuse");
                         }
                         
                     }
@@ -198,7 +198,7 @@ public class SettingMenuButtons : MonoBehaviour {
             
             // Road materials come from WeatherTs and are shared, so every road using them switches
             // shader.
-            foreach(var roadMaterial in (GameObject.Find("Assets/Weather") as GameObject).GetComponent<WeatherTs>().RoadMaterials) {
+            foreach(var roadMaterial in GameObject.Find("Assets/Weather").GetComponent<WeatherTs>().RoadMaterials) {
                 roadMaterial.shader = Shader.Find("Mobile/Diffuse");
             }
             Prefs.Quality = "Low";
@@ -208,22 +208,22 @@ public class SettingMenuButtons : MonoBehaviour {
                 return;
 
             QualitySettings.SetQualityLevel(3);
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
 
             // AI
             foreach(TSSimpleCar2 aiCar in FindObjectsOfType<TSSimpleCar2>()) {
-                (aiCar.transform.Find("Chassis") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                aiCar.transform.Find("Chassis").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
 
                 if(aiCar.hasTrailer) {
-                    (aiCar.trailer.transform.Find("Chassis") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                    aiCar.trailer.transform.Find("Chassis").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
                     if(aiCar.trailer.transform.Find("Chassis").childCount > 0) {
                         foreach(Transform subchildTrailer in aiCar.trailer.transform.Find("Chassis")) {
-                            (subchildTrailer as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                            subchildTrailer.GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
                         }
                     }
                 }
@@ -232,19 +232,19 @@ public class SettingMenuButtons : MonoBehaviour {
 
             // AI Trucks with attached trailers
             if(GameObject.FindGameObjectWithTag("Trailer")) {
-                (GameObject.FindGameObjectWithTag("Trailer").transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                GameObject.FindGameObjectWithTag("Trailer").transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
 
                 if(GameObject.FindWithTag("Trailer").transform.Find("Chassis/Body").childCount > 0) {
                     foreach(Transform subchild in GameObject.FindWithTag("Trailer").transform.Find("Chassis/Body")) {
                         if(subchild.GetComponent<MeshRenderer>()) {
-                            (subchild as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                            subchild.GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
                         }
                         
                     }
                 }
             }
             
-            foreach(var roadMaterial in (GameObject.Find("Assets/Weather") as GameObject).GetComponent<WeatherTs>().RoadMaterials) {
+            foreach(var roadMaterial in GameObject.Find("Assets/Weather").GetComponent<WeatherTs>().RoadMaterials) {
                 roadMaterial.shader = Shader.Find("Standard (Specular setup)");
             }
             Prefs.Quality = "Medium";
@@ -257,21 +257,21 @@ public class SettingMenuButtons : MonoBehaviour {
                 return;
 
             QualitySettings.SetQualityLevel(6);
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
-            (FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head") as Transform).GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.shader = Shader.Find("Standard (Specular setup)");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.DisableKeyword("_SPECULARHIGHLIGHTS_OFF");
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
+            FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis/Head").GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_SpecularHighlights",1);
 
             // AI Trucks with attached trailers
             if(GameObject.FindGameObjectWithTag("Trailer")) {
-                (GameObject.FindGameObjectWithTag("Trailer").transform.Find("Chassis/Body") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                GameObject.FindGameObjectWithTag("Trailer").transform.Find("Chassis/Body").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
 
                 if(GameObject.FindWithTag("Trailer").transform.Find("Chassis/Body").childCount > 0) {
                     foreach(Transform subchild in GameObject.FindWithTag("Trailer").transform.Find("Chassis/Body")) {
                         if(subchild.GetComponent<MeshRenderer>()) {
-                            (subchild as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                            subchild.GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
                         }
                         
                     }
@@ -280,20 +280,20 @@ public class SettingMenuButtons : MonoBehaviour {
 
             // AI
             foreach(TSSimpleCar2 aiCar in FindObjectsOfType<TSSimpleCar2>()) {
-                (aiCar.transform.Find("Chassis") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                aiCar.transform.Find("Chassis").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
 
                 if(aiCar.hasTrailer) {
-                    (aiCar.trailer.transform.Find("Chassis") as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                    aiCar.trailer.transform.Find("Chassis").GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
                     if(aiCar.trailer.transform.Find("Chassis").childCount > 0) {
                         foreach(Transform subchildTrailer in aiCar.trailer.transform.Find("Chassis")) {
-                            (subchildTrailer as Transform).GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
+                            subchildTrailer.GetComponent<MeshRenderer>().sharedMaterials[0].shader = Shader.Find("Standard");
                         }
                     }
                 }
             }
 
 
-            foreach(var roadMaterial in (GameObject.Find("Assets/Weather") as GameObject).GetComponent<WeatherTs>().RoadMaterials) {
+            foreach(var roadMaterial in GameObject.Find("Assets/Weather").GetComponent<WeatherTs>().RoadMaterials) {
                 roadMaterial.shader = Shader.Find("Standard (Specular setup)");
             }
             Prefs.Quality = "High";

@@ -220,7 +220,7 @@ public class TSSimpleCar2 : MonoBehaviour {
 
 		if (trailer.transform.Find ("Chassis").childCount > 0) {
 			foreach (Transform t in trailer.transform.Find("Chassis").transform) {
-				if ((bool)t.GetComponent<MeshRenderer>()) {
+				if (t.GetComponent<MeshRenderer>()) {
 					t.GetComponent<MeshRenderer> ().sharedMaterials [0].shader = Shader.Find(shader);
 				}
 			}

@@ -404,7 +404,7 @@ public class TruckList : MonoBehaviour {
 			
 			Destroy(FindObjectOfType<RCC_CarControllerV3>().gameObject);
 			
-			GameObject Car = (GameObject)Instantiate(Resources.Load("Truck/" + Name), GameObject.Find("Truck").transform) as GameObject;
+			GameObject Car = Instantiate(Resources.Load("Truck/" + Name), GameObject.Find("Truck").transform) as GameObject;
 			Car.name = Name;
 			Car.transform.position = trans.position;
 			Car.transform.rotation = trans.rotation;

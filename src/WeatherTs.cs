@@ -83,7 +83,7 @@ public class WeatherTs : MonoBehaviour
     {
         // Takes the first RCC car found and expects the Chassis/Head/Interior/Wiper hierarchy; the
         // Find chain fails if any part is absent.
-        wipers = (UnityEngine.Object.FindObjectOfType(typeof(RCC_CarControllerV3)) as RCC_CarControllerV3).transform.Find("Chassis").Find("Head").Find("Interior").Find("Wiper");
+        wipers = FindObjectOfType<RCC_CarControllerV3>().transform.Find("Chassis").Find("Head").Find("Interior").Find("Wiper");
 
         rainDrops = wipers.Find("Rain").GetComponent<MeshRenderer>().sharedMaterial;
 

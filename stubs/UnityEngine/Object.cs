@@ -47,14 +47,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Host.FindComponents(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Host.FindComponents(typeof(T)).Cast<T>().ToArray();
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            Object[] found = Host.FindComponents(type).ToArray();
-            Array typed = Array.CreateInstance(type, found.Length);
-            Array.Copy(found, typed, found.Length);
-            return (Object[])typed;
-        }
     }
 
     public class Component : Object
