@@ -458,20 +458,20 @@ public class DashboardButtons : MonoBehaviour
 
                 // Prefs.TruckDamage of 1 means fully repaired, since RepairService sets it back to
                 // 1. At 0.4 the repair cost is 0.6 * 500 = 300, and Pay shows 800.
-                int cost2 = (int)((1 - Prefs.TruckDamage) * 500d);
+                int repairCost = (int)((1 - Prefs.TruckDamage) * 500d);
                 GameObject.Find("UI/RepairGas/Bg/Watch/Text").GetComponent<Text>().text = "看视频";
                 GameObject.Find("UI/RepairGas/Bg/Watch/").GetComponent<Button>().interactable = true;
                 GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().interactable = true;
 
-                GameObject.Find("UI/RepairGas/Bg/Pay/Text").GetComponent<Text>().text = "支付 " + TsTools.MoneyStr(cost2 + 500);
-                GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().onClick.AddListener(() => RepairService(false, cost2));
+                GameObject.Find("UI/RepairGas/Bg/Pay/Text").GetComponent<Text>().text = "支付 " + TsTools.MoneyStr(repairCost + 500);
+                GameObject.Find("UI/RepairGas/Bg/Pay").GetComponent<Button>().onClick.AddListener(() => RepairService(false, repairCost));
                 GameObject.Find("UI/RepairGas/Bg/Watch").GetComponent<Button>().onClick.RemoveAllListeners();
                 GameObject.Find("UI/RepairGas/Bg/Watch").GetComponent<Button>().onClick.AddListener(() =>
                 {
                     return;
                 });
 
-                GameObject.Find("UI/RepairGas/Bg/Text").GetComponent<Text>().text = "呼叫协助服务？\n\n 这要花很多钱 " + TsTools.MoneyStr(cost2) + "修理和 " + TsTools.MoneyStr(500) + " 服务费 \r\n\r\n 或者，你也可以观看广告视频 <color=#008000ff>免费</color> 修理";
+                GameObject.Find("UI/RepairGas/Bg/Text").GetComponent<Text>().text = "呼叫协助服务？\n\n 这要花很多钱 " + TsTools.MoneyStr(repairCost) + "修理和 " + TsTools.MoneyStr(500) + " 服务费 \r\n\r\n 或者，你也可以观看广告视频 <color=#008000ff>免费</color> 修理";
                 break;
 
             case "Quit":
@@ -507,7 +507,7 @@ public class DashboardButtons : MonoBehaviour
         isWreckOrFuelOut = false;
     }
 
-    public void RepairService(bool isRewarded, int cost2)
+    public void RepairService(bool isRewarded, int cost)
     {
 
         if (!carController.engineRunning)
@@ -519,8 +519,8 @@ public class DashboardButtons : MonoBehaviour
 
         if (!isRewarded)
         {
-            Prefs.Money -= cost2 + 500;
-            Prefs.MoneySpent += cost2 + 500;
+            Prefs.Money -= cost + 500;
+            Prefs.MoneySpent += cost + 500;
         }
 
         GameObject.Find("UI/DashBoard/TruckDamage/Wreck").gameObject.SetActive(false);

@@ -506,11 +506,11 @@ public class Init : MonoBehaviour
             truck.transform.rotation = rot;
 
 
-            Vector3 t = truck.transform.Find("Static/ConnectPoint").transform.position;
-            Vector3 arac = trailer.transform.Find("Static/ConnectPoint").localPosition;
+            Vector3 connectPoint = truck.transform.Find("Static/ConnectPoint").transform.position;
+            Vector3 trailerConnection = trailer.transform.Find("Static/ConnectPoint").localPosition;
             // Places the trailer's hitch point behind the truck's: the trailer's connect offset is
             // turned by its yaw minus 180 degrees and added to the truck's connect point.
-            trailer.transform.position = t + Quaternion.Euler(0, trailer.transform.eulerAngles.y - 180, 0) * new Vector3(0, Mathf.Abs(arac.y), arac.z);
+            trailer.transform.position = connectPoint + Quaternion.Euler(0, trailer.transform.eulerAngles.y - 180, 0) * new Vector3(0, Mathf.Abs(trailerConnection.y), trailerConnection.z);
 
             // Physics is enabled only after the trailer is in place, so the joint starts without a
             // jump.
@@ -722,16 +722,16 @@ public class Init : MonoBehaviour
             // Drops the trailing '|' written by SaveGame, then each entry splits as
             // name:completed:length, so index 1 is the flag and index 2 the length.
             string _s = savedPercentage.Substring(0, savedPercentage.Length - 1);
-            foreach (string he in _s.Split('|'))
+            foreach (string entry in _s.Split('|'))
             {
-                string _name = he.Split(':')[0];
+                string _name = entry.Split(':')[0];
                 float _lenght = 0;
                 bool _completed = false;
 
                 // A failed parse leaves length 0 and completed false, so a bad entry adds nothing
                 // to the finished distance.
-                float.TryParse(he.Split(':')[2], out _lenght);
-                bool.TryParse(he.Split(':')[1], out _completed);
+                float.TryParse(entry.Split(':')[2], out _lenght);
+                bool.TryParse(entry.Split(':')[1], out _completed);
 
                 navperc.Add(new NavPercentage() { Name = _name, Lenght = _lenght, Completed = _completed });
             }

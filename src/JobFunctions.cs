@@ -290,11 +290,11 @@ public class JobFunctions : MonoBehaviour {
 		// An old source from an earlier job is removed so only one song plays.
 		if (gameObject.GetComponent<AudioSource> ())
 			Destroy (gameObject.GetComponent<AudioSource> ());
-		AudioSource sec = gameObject.AddComponent<AudioSource> ();
-		sec.clip = GameObject.Find ("UI/Pause").GetComponent<MenuEnable> ().song;
-		sec.volume = 0.5f;
-		sec.loop = true;
-		sec.Play ();
+		AudioSource music = gameObject.AddComponent<AudioSource> ();
+		music.clip = GameObject.Find ("UI/Pause").GetComponent<MenuEnable> ().song;
+		music.volume = 0.5f;
+		music.loop = true;
+		music.Play ();
 		Time.timeScale = 0.02f;
 		// The physics step shrinks by the same factor as timeScale, from 0.02 to 0.0004.
 		Time.fixedDeltaTime = 0.0004f;

@@ -39,7 +39,7 @@ public class RCC_DashboardInputs : MonoBehaviour {
     private string[] _kmhStrings;
 
 	private float totalConsumption = 0f;
-	private int x = 0;
+	private int ticks = 0;
 	private bool messageShown = false;
 	private bool isFuelRunOut = false;
     void Start(){
@@ -96,17 +96,17 @@ public class RCC_DashboardInputs : MonoBehaviour {
     private IEnumerator LateDisplay()
     {
 
-		// Each tick waits 0.07 s. UpdateSecond fires when x reaches 70, then x restarts at 1, so
-		// it runs about every 70 × 0.07 ≈ 4.9 s.
+		// Each tick waits 0.07 s. UpdateSecond fires when ticks reaches 70, then ticks restarts at
+		// 1, so it runs about every 70 × 0.07 ≈ 4.9 s.
 		while (true)
         {
             UpdateFirst();
-            if (x == 70)
+            if (ticks == 70)
             {
                 UpdateSecond();
-                x = 0;
+                ticks = 0;
             }
-            x++;
+            ticks++;
             yield return shortWait;
         }
     }
@@ -144,45 +144,45 @@ public class RCC_DashboardInputs : MonoBehaviour {
         //---------- 기어 보여주는 부분 ----------//
         if (!currentCarController.changingGear)
         {
-            int x = 0;
+            int gearNumber = 0;
 
             // currentGear is zero-based. Each gear maps to a displayed number, and any gear
             // outside 1..7 shows "D0".
             switch (currentCarController.currentGear + 1)
             {
                 case 1:
-                    x = 2;
+                    gearNumber = 2;
                     break;
 
                 case 2:
-                    x = 5;
+                    gearNumber = 5;
                     break;
 
                 case 3:
-                    x = 6;
+                    gearNumber = 6;
                     break;
 
                 case 4:
-                    x = 8;
+                    gearNumber = 8;
                     break;
 
                 case 5:
-                    x = 10;
+                    gearNumber = 10;
                     break;
 
                 case 6:
-                    x = 11;
+                    gearNumber = 11;
                     break;
 
                 case 7:
-                    x = 12;
+                    gearNumber = 12;
                     break;
             }
 
             if (isInside)
-                GearLabelInside.text = currentCarController.direction == 1 ? "D" + x : "R";
+                GearLabelInside.text = currentCarController.direction == 1 ? "D" + gearNumber : "R";
             else
-                GearLabel.text = currentCarController.direction == 1 ? "D" + x : "R";
+                GearLabel.text = currentCarController.direction == 1 ? "D" + gearNumber : "R";
         }
         else
         {

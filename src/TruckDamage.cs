@@ -164,10 +164,10 @@ public class TruckDamage : MonoBehaviour
         if (damage.transform.parent.Find("Wreck").gameObject.activeSelf)
             return;
 
-        Transform _tf = damage.transform.parent.Find("Message").transform;
-        _tf.Find("Image/Text").GetComponent<Text>().text = "发动机需要修理！";
-        _tf.gameObject.SetActive(true);
-        StartCoroutine(_ShowFuelMessage());
+        Transform message = damage.transform.parent.Find("Message").transform;
+        message.Find("Image/Text").GetComponent<Text>().text = "发动机需要修理！";
+        message.gameObject.SetActive(true);
+        StartCoroutine(_ShowEngineMessage());
         messageShown = true;
     }
 
@@ -175,7 +175,7 @@ public class TruckDamage : MonoBehaviour
     /// Hide the message after a delay
     /// 延时隐藏提示
     /// </summary>
-    IEnumerator _ShowFuelMessage()
+    IEnumerator _ShowEngineMessage()
     {
         yield return new WaitForSeconds(10);
         GameObject.Find("UI/DashBoard/TruckDamage/Message").gameObject.SetActive(false);

@@ -22,17 +22,17 @@ public class WeatherTs : MonoBehaviour
     public int wiperSpeed;
     Transform wipers;
     Material rainDrops;
-    WiperAnim anim;
-    WiperAnim anim1;
-    Animator anmtr1;
-    Animator anmtr2;
+    WiperAnim wiper1Anim;
+    WiperAnim wiper2Anim;
+    Animator wiper1Animator;
+    Animator wiper2Animator;
 
     public float timer;
     float minutes;
     bool startRain;
     bool stopRain;
-    bool isWiperSet;
-    bool isWiperSet1;
+    bool isSpeed1Set;
+    bool isSpeed2Set;
     WaitForSeconds shortWait = new WaitForSeconds(1);
     [Range(0f, 10f)]
     public float rainMinuteMin = 2;
@@ -68,7 +68,7 @@ public class WeatherTs : MonoBehaviour
         duration = Random.Range(durationMin, durationMax);
         intensity = Random.Range(0.6f, 1f);
 
-        StartCoroutine(Update1());
+        StartCoroutine(UpdateEverySecond());
     }
 
     private void Start()
@@ -87,11 +87,11 @@ public class WeatherTs : MonoBehaviour
 
         rainDrops = wipers.Find("Rain").GetComponent<MeshRenderer>().sharedMaterial;
 
-        anim = wipers.Find("Wiper1").GetComponent<WiperAnim>();
-        anim1 = wipers.Find("Wiper2").GetComponent<WiperAnim>();
+        wiper1Anim = wipers.Find("Wiper1").GetComponent<WiperAnim>();
+        wiper2Anim = wipers.Find("Wiper2").GetComponent<WiperAnim>();
 
-        anmtr1 = wipers.Find("Wiper1").GetComponent<Animator>();
-        anmtr2 = wipers.Find("Wiper2").GetComponent<Animator>();
+        wiper1Animator = wipers.Find("Wiper1").GetComponent<Animator>();
+        wiper2Animator = wipers.Find("Wiper2").GetComponent<Animator>();
     }
 
     // Update is called once per frame
@@ -132,7 +132,7 @@ public class WeatherTs : MonoBehaviour
 
     }
 
-    IEnumerator Update1()
+    IEnumerator UpdateEverySecond()
     {
         while (true)
         {
@@ -178,15 +178,15 @@ public class WeatherTs : MonoBehaviour
 
             // Each speed is applied once per change, guarded by its flag; applying one speed clears
             // the other's flag, so switching back applies it again.
-            if (!isWiperSet && wiperSpeed == 1)
+            if (!isSpeed1Set && wiperSpeed == 1)
             {
                 wipers.transform.Find("Wiper1").gameObject.SetActive(true);
                 wipers.transform.Find("Wiper2").gameObject.SetActive(true);
 
-                isWiperSet = true;
-                isWiperSet1 = false;
-                anmtr1.speed = 0.7f;
-                anmtr2.speed = 0.7f;
+                isSpeed1Set = true;
+                isSpeed2Set = false;
+                wiper1Animator.speed = 0.7f;
+                wiper2Animator.speed = 0.7f;
 
                 // Wiper sound pitch is kept equal to the animator speed so the sound matches the
                 // sweep rate.
@@ -196,15 +196,15 @@ public class WeatherTs : MonoBehaviour
                     GetComponent<AudioSource>().Play();
                 }
             }
-            if (!isWiperSet1 && wiperSpeed == 2)
+            if (!isSpeed2Set && wiperSpeed == 2)
             {
                 wipers.transform.Find("Wiper1").gameObject.SetActive(true);
                 wipers.transform.Find("Wiper2").gameObject.SetActive(true);
 
-                isWiperSet1 = true;
-                isWiperSet = false;
-                anmtr1.speed = 1f;
-                anmtr2.speed = 1f;
+                isSpeed2Set = true;
+                isSpeed1Set = false;
+                wiper1Animator.speed = 1f;
+                wiper2Animator.speed = 1f;
                 GetComponent<AudioSource>().pitch = 1f;
 
                 if (!GetComponent<AudioSource>().isPlaying)
@@ -214,13 +214,13 @@ public class WeatherTs : MonoBehaviour
             }
 
             // Either flag means a speed is running, so turning the wipers off stops it.
-            if ((isWiperSet || isWiperSet1) && wiperSpeed == 0)
+            if ((isSpeed1Set || isSpeed2Set) && wiperSpeed == 0)
             {
-                isWiperSet = false;
-                isWiperSet1 = false;
+                isSpeed1Set = false;
+                isSpeed2Set = false;
 
-                anim1.off();
-                anim.off();
+                wiper2Anim.off();
+                wiper1Anim.off();
 
                 GetComponent<AudioSource>().Stop();
             }

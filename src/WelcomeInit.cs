@@ -49,9 +49,9 @@ public class WelcomeInit : MonoBehaviour {
             }
         }
 
-        string t45 = Prefs.Job.Name;
+        string jobTrailer = Prefs.Job.Name;
         // An empty job name falls back to the "Container" trailer, so a trailer is always shown.
-        GameObject trailer = Instantiate(Resources.Load("Trailer/" + (t45 != string.Empty ? t45 : "Container")), GameObject.Find("Bg").transform) as GameObject;
+        GameObject trailer = Instantiate(Resources.Load("Trailer/" + (jobTrailer != string.Empty ? jobTrailer : "Container")), GameObject.Find("Bg").transform) as GameObject;
         Destroy(trailer.transform.Find("Wheel Colliders").gameObject);
         trailer.GetComponent<Rigidbody>().isKinematic = true;
         Destroy(trailer.GetComponent<RCC_TruckTrailer>());
@@ -168,15 +168,15 @@ public class WelcomeInit : MonoBehaviour {
             foreach (Transform t in truck.transform.Find("Chassis/Upgrade/Middle").transform) {
                 Destroy(t.gameObject);
             }
-            GameObject is1 = Instantiate(Resources.Load("Truck/Upgrade/Middle/" + item), truck.transform.Find("Chassis/Upgrade/Middle").transform) as GameObject;
+            GameObject part = Instantiate(Resources.Load("Truck/Upgrade/Middle/" + item), truck.transform.Find("Chassis/Upgrade/Middle").transform) as GameObject;
             // If no placement entry matches this truck and item, the part keeps the prefab's own
             // transform.
             foreach (Custom.UpgradePos c in Custom.MiddleItemsPos) {
                 if (c.truck == truckName) {
                     if (item == c.item) {
-                        is1.transform.localPosition = c.pos;
-                        is1.transform.localRotation = Quaternion.Euler(c.rot);
-                        is1.transform.localScale = c.scale;
+                        part.transform.localPosition = c.pos;
+                        part.transform.localRotation = Quaternion.Euler(c.rot);
+                        part.transform.localScale = c.scale;
                         break;
                     }
                 }
@@ -191,13 +191,13 @@ public class WelcomeInit : MonoBehaviour {
             foreach (Transform t in truck.transform.Find("Chassis/Upgrade/Bottom").transform) {
                 Destroy(t.gameObject);
             }
-            GameObject is1 = Instantiate(Resources.Load("Truck/Upgrade/Bottom/" + item), truck.transform.Find("Chassis/Upgrade/Bottom").transform) as GameObject;
+            GameObject part = Instantiate(Resources.Load("Truck/Upgrade/Bottom/" + item), truck.transform.Find("Chassis/Upgrade/Bottom").transform) as GameObject;
             foreach (Custom.UpgradePos c in Custom.BottomItemsPos) {
                 if (c.truck == truckName) {
                     if (item == c.item) {
-                        is1.transform.localPosition = c.pos;
-                        is1.transform.localRotation = Quaternion.Euler(c.rot);
-                        is1.transform.localScale = c.scale;
+                        part.transform.localPosition = c.pos;
+                        part.transform.localRotation = Quaternion.Euler(c.rot);
+                        part.transform.localScale = c.scale;
                         break;
                     }
                 }
@@ -213,13 +213,13 @@ public class WelcomeInit : MonoBehaviour {
             foreach (Transform t in truck.transform.Find("Chassis/Head/Upgrade/Top").transform) {
                 Destroy(t.gameObject);
             }
-            GameObject is1 = Instantiate(Resources.Load("Truck/Upgrade/Top/" + item), truck.transform.Find("Chassis/Head/Upgrade/Top").transform) as GameObject;
+            GameObject part = Instantiate(Resources.Load("Truck/Upgrade/Top/" + item), truck.transform.Find("Chassis/Head/Upgrade/Top").transform) as GameObject;
             foreach (Custom.UpgradePos c in Custom.TopItemsPos) {
                 if (c.truck == truckName) {
                     if (item == c.item) {
-                        is1.transform.localPosition = c.pos;
-                        is1.transform.localRotation = Quaternion.Euler(c.rot);
-                        is1.transform.localScale = c.scale;
+                        part.transform.localPosition = c.pos;
+                        part.transform.localRotation = Quaternion.Euler(c.rot);
+                        part.transform.localScale = c.scale;
                         break;
                     }
                 }

@@ -24,12 +24,12 @@ public class RescueTruck : MonoBehaviour
             string city = string.Empty;
             // Start value for the nearest-point search. A point farther than this is never chosen.
             float distance = 1500000;
-            Transform i = GameObject.FindObjectOfType<RCC_CarControllerV3>().transform;
+            Transform truck = GameObject.FindObjectOfType<RCC_CarControllerV3>().transform;
             // Each child of SpawnPoints is a city area and must have a TrailerSpawn child; the
             // nearest one gives the city name shown.
             foreach (Transform area in GameObject.Find("Areas/SpawnPoints").transform)
             {
-                float newDistance = Vector3.Distance (area.Find("TrailerSpawn").transform.position, i.position);
+                float newDistance = Vector3.Distance (area.Find("TrailerSpawn").transform.position, truck.position);
                 if (newDistance < distance)
                 {
                     distance = newDistance;
@@ -98,7 +98,7 @@ public class RescueTruck : MonoBehaviour
 
             float distance = 1500000;
             Transform closestPoint = null;
-            bool straight = false;
+            bool reversed = false;
 
             // Every child of every NavigationPath child is a candidate. The nearest one must carry
             // a CurvySplineSegment, and at least one must exist or closestPoint stays null.
@@ -113,7 +113,7 @@ public class RescueTruck : MonoBehaviour
                         closestPoint = point;
                         // Paths whose arrows are not straight, or whose name contains "enter", run
                         // against the driving direction, so the truck is turned 180 degrees below.
-                        straight = (path.GetComponent<NavigationPath>() && !path.GetComponent<NavigationPath>().IsArrowsStraight) || path.name.ToLower().Contains("enter");
+                        reversed = (path.GetComponent<NavigationPath>() && !path.GetComponent<NavigationPath>().IsArrowsStraight) || path.name.ToLower().Contains("enter");
                     }
                 }
             }
@@ -139,7 +139,7 @@ public class RescueTruck : MonoBehaviour
             vehicle.transform.Find ("Chassis/Head").GetComponent <Rigidbody> ().WakeUp ();
             trailer.GetComponent <Rigidbody> ().WakeUp ();
 
-            if (straight)
+            if (reversed)
             {
                 vehicle.transform.Rotate (0, 180, 0);
             }
