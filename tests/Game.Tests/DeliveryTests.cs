@@ -6,7 +6,7 @@ using FluffyUnderware.Curvy;
 using FluffyUnderware.Curvy.Generator.Modules;
 using Xunit;
 
-// Issue 9: hitch, follow the route, deliver. The job runs from Berlin to Bremen (403 km): BerlinExit (150 m north),
+// Hitch, follow the route, deliver. The job runs from Berlin to Bremen (403 km): BerlinExit (150 m north),
 // a junction (not counted), the road BerlinToBremen (2 × RoadHalf) and BremenEnter (150 m).
 public class DeliveryTests : GameTest
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.Utility;
 using Xunit;
 
-// Issue 8: city triggers, the job board, select, take, cancel, company stats.
+// City triggers, the job board, select, take, cancel, company stats.
 public class JobBoardTests : GameTest
 {
     const string Nav = "UI/Menu/Navigation/";

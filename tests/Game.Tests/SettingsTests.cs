@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.PostProcessing;
 using Xunit;
 
-// Issues 13, 19 and 23: the settings controls, each calling its SettingMenuButtons.OnClicked through its Toggle/Slider event;
+// The settings controls, each calling its SettingMenuButtons.OnClicked through its Toggle/Slider event;
 // each choice set is one toggle group.
 public class SettingsTests : GameTest
 {

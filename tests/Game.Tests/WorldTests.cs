@@ -5,7 +5,7 @@ using FluffyUnderware.Curvy.Generator;
 using LostPolygon.SwiftShadows;
 using Xunit;
 
-// Issue 15: weather, traffic and the small parts.
+// Weather, traffic and the small parts.
 public class WorldTests : GameTest
 {
     static bool Active(Transform t, string path) => t.Find(path).gameObject.activeSelf;
