@@ -53,7 +53,7 @@ public class Init : MonoBehaviour
     string savedPercentage = string.Empty;
 
     private Vector3 animateTo;
-    private float clor = 1;
+    private float transitionAlpha = 1;
     private float t = 10;
     private float exposure;
     private bool daySet = false;
@@ -955,14 +955,14 @@ public class Init : MonoBehaviour
             {
                 // The black overlay fades out by lerping alpha toward 0; while alpha stays above
                 // 0.7 the rest of Update is skipped, holding back the intro camera.
-                clor = Mathf.Lerp(clor, 0, Time.deltaTime);
-                Transition.GetComponent<Image>().color = new Color(0, 0, 0, clor);
-                if (clor < 0.05f)
+                transitionAlpha = Mathf.Lerp(transitionAlpha, 0, Time.deltaTime);
+                Transition.GetComponent<Image>().color = new Color(0, 0, 0, transitionAlpha);
+                if (transitionAlpha < 0.05f)
                 {
                     Destroy(Transition);
                     isLoaded = true;
                 }
-                else if (clor > 0.7f)
+                else if (transitionAlpha > 0.7f)
                     return;
 
             }

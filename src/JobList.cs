@@ -15,7 +15,7 @@ public class JobList : MonoBehaviour
 {
 	private List<JobList.Job> jobs = new List<JobList.Job>();
 	private TruckList.Truck[] trailers = new TruckList.Truck[0];
-	private int wfs = 3;
+	private int blockCountdown = 3;
 	private bool canRefresh = true;
 	private string city = string.Empty;
 	[HideInInspector]
@@ -40,13 +40,13 @@ public class JobList : MonoBehaviour
 	private IEnumerator SetBlock()
 	{
 		yield return base.StartCoroutine(JobList.WaitForRealTime(1f));
-		this.wfs--;
-		this.transform.Find("Jobs/Header/Block/Text").GetComponent<Text>().text = this.wfs.ToString();
-		if (this.wfs == 0)
+		this.blockCountdown--;
+		this.transform.Find("Jobs/Header/Block/Text").GetComponent<Text>().text = this.blockCountdown.ToString();
+		if (this.blockCountdown == 0)
 		{
 			this.transform.Find("Jobs/Header/Block").gameObject.SetActive(false);
 			this.transform.Find("Jobs/Header/Block/Text").GetComponent<Text>().text = "3";
-			this.wfs = 3;
+			this.blockCountdown = 3;
 		}
 		else
 		{

@@ -228,11 +228,11 @@ public class RCC_DashboardInputs : MonoBehaviour {
     {
         #region // region 바낀
 
-        string time1 = ((int)sky.Cycle.Hour).ToString();
+        string hours = ((int)sky.Cycle.Hour).ToString();
         // Takes the hour fraction truncated to hundredths and converts it to minutes. For example,
         // 13.756 gives 75, then 75 × 60 / 100 = 45, shown as "13:45".
-        double time2 = (int)((sky.Cycle.Hour - System.Math.Floor(sky.Cycle.Hour)) * 100.0);
-        Hour.text = time1 + ":" + (time2 * 60.0 / 100.0).ToString("00");
+        double hundredths = (int)((sky.Cycle.Hour - System.Math.Floor(sky.Cycle.Hour)) * 100.0);
+        Hour.text = hours + ":" + (hundredths * 60.0 / 100.0).ToString("00");
         #endregion
 
         #region // region 연비 
