@@ -936,8 +936,6 @@ public class Init : MonoBehaviour
 
     public void SetTruck()
     {
-        string current_truck = Prefs.CurrentTruck;
-
         truck = FindObjectOfType<RCC_CarControllerV3>().gameObject;
 
         interior = truck.transform.Find("Chassis/Head/Interior/Interior").GetComponent<MeshRenderer>().sharedMaterials[0];
